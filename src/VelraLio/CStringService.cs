@@ -30,12 +30,12 @@ namespace VelraLio
 
         public int GetExpressionInt(ref string buffer, string expression, int defaultvalue = 0)
         {
-            return TelbeZa.Commons.ToInt32(this.GetExpression(ref buffer, expression), defaultvalue);
+            return LORDELIX.Common.Commons.ToInt(this.GetExpression(ref buffer, expression), defaultvalue);
         }
 
         public double GetExpressionDouble(ref string buffer, string expression, double defaultvalue)
         {
-            return TelbeZa.Commons.ToDouble(this.GetExpression(ref buffer, expression), defaultvalue);
+            return LORDELIX.Common.Commons.ToDouble(this.GetExpression(ref buffer, expression), defaultvalue);
         }
 
         /// <summary>

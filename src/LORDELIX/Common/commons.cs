@@ -732,7 +732,7 @@ namespace LORDELIX.Common
             return files;
          }
 
-         CArgs args = new CArgs(list: filter, separator: ";");
+         CArgs args = new CArgs(buffer: filter, separator: ";");
 
          int numoffiles = 0;
 

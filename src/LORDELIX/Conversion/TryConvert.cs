@@ -380,7 +380,7 @@ namespace LORDELIX.Conversion
 
         #endregion
         #region "Time"
-        public static long ToLongUnixTime(DateTime value, long defaultvalue = 0)
+        public static long ToLongUnixTime(this DateTime value, long defaultvalue = 0)
         {
             try
             {
@@ -452,7 +452,7 @@ namespace LORDELIX.Conversion
         /// <summary>
         /// Convert to Long Color ARGB
         /// </summary>
-        public static long ToLongARGB(System.Drawing.Color color)
+        public static long ToLongARGB(this System.Drawing.Color color)
         {
             // The shifts are done in int, so an alpha of 128 or more gives a negative long (opaque
             // white is -1). ToColorARGB masks each byte, so the round trip still returns the same
@@ -463,7 +463,7 @@ namespace LORDELIX.Conversion
         /// Red always goes in bits 16-23 here, whatever ColorLongMQLCompatible says, so with that
         /// flag set ToColorRGB reads the result back with red and blue swapped.
         /// </summary>
-        public static long ToLongRGB(System.Drawing.Color color)
+        public static long ToLongRGB(this System.Drawing.Color color)
         {
             return (color.R << 16) | (color.G << 8) | color.B;
         }

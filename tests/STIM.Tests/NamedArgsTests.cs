@@ -1,0 +1,96 @@
+using LORDELIX.NamedArgs;
+using Xunit;
+
+namespace STIM.Tests
+{
+    public class NamedArgsTests
+    {
+        [Fact]
+        public void NamedArgsReadSetAndDelete()
+        {
+            var args = new CNamedArgs("host=MT4;account=12;debug=1;");
+            Assert.Equal("MT4", args.Get("host"));
+            Assert.Equal(12, args.GetInt("account"));
+            Assert.True(args.GetBool("debug"));
+            Assert.Equal("none", args.Get("missing", "none"));
+            args.Set("host", "MT5");
+            args.SafeMode = true;
+            args.Set("path", "a;b");
+            Assert.Equal("MT5", args["host"]);
+            Assert.Equal("a;b", args.Get("path"));
+            Assert.Equal("12", args.Extract("account"));
+            Assert.False(args.IsDefined("account"));
+        }
+
+        [Fact]
+        public void ServiceDoesNotMatchTheTailOfAnotherName()
+        {
+            string buffer = "xhost=1;host=2";
+            Assert.Equal("2", StringService.Service.GetExpression(ref buffer, "host"));
+            StringService.Service.SetExpression(ref buffer, "host", null);
+            Assert.Null(StringService.Service.GetExpression(ref buffer, "host"));
+            Assert.Equal("1", StringService.Service.GetExpression(ref buffer, "xhost"));
+            Assert.Equal(5, StringService.Service.Get<int>(ref buffer, "n", 5));
+        }
+
+        [Fact]
+        public void ChangeTrackingSeesOnlyRealChanges()
+        {
+            var v = new CNamedArgsV();
+            v.Set("a", "1");
+            Assert.True(v.IsChanged());
+            v.ResetChanges();
+            v.Set("a", "1");
+            Assert.False(v.IsChanged());
+            v.Increase("a");
+            Assert.Equal(2, v.GetInt("a"));
+            Assert.True(v.IsChanged());
+        }
+
+        [Fact]
+        public void ArgsListKeepsBlocksById()
+        {
+            var list = new CNamedArgsList();
+            list.Add("one", "a=1;");
+            list.Set("two", "b=2;");
+            list.Set("one", "a=3;");
+            Assert.True(list.IsDefined("two"));
+            var args = new CNamedArgs(list, "one");
+            Assert.Equal("3", args.Get("a"));
+            Assert.True(list.Delete("two"));
+            Assert.False(list.IsDefined("two"));
+        }
+
+        [Fact]
+        public void CArgsEnumeratesAndTypes()
+        {
+            var args = new CArgs("a;b;c");
+            Assert.Equal(3, args.Count);
+            Assert.Equal("a", args.GetNext());
+            Assert.Equal("b", args.GetNext());
+            Assert.Equal(2, args.IndexOf("c"));
+            Assert.True(args.Delete("b"));
+            Assert.Equal(new[] { "a", "c" }, System.Linq.Enumerable.ToArray(args));
+        }
+
+        [Fact]
+        public void StringArgsReadsLineFiles()
+        {
+            var args = StringArgs.FromFileContent("\uFEFFftp_url=host\r\nftp_user=u\r\nport=21\r\n");
+            Assert.Equal("host", args.Get<string>("ftp_url"));
+            Assert.Equal(21, args.Get<int>("port"));
+            Assert.Equal("u", args.Extract("ftp_user"));
+            Assert.False(args.IsDefined("ftp_user"));
+        }
+
+        [Fact]
+        public void ArrayFromStringSplitsAtBars()
+        {
+            var a = new _CArrayFromString("1|x|2.5");
+            Assert.True(a.IsValidData);
+            Assert.Equal(3, a.Lenght);
+            Assert.Equal("x", a[1]);
+            Assert.Null(a[3]);
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using VelraLio;
+using Xunit;
+
+namespace STIM.Tests
+{
+    public class StringExpressionTests
+    {
+        [Fact]
+        public void ExpressionReadsAndWritesValues()
+        {
+            var e = new CStringExpression("a=1;b=x;");
+            Assert.Equal(1, e.GetInt("a"));
+            Assert.Equal(7, e.GetInt("c", 7));
+            Assert.True(e.Set("c", "v;w"));
+            Assert.Equal("v;w", e.Get("c"));
+            Assert.True(e.Set("b"));
+            Assert.Null(e.Get("b"));
+            Assert.False(e.Set("b"));
+        }
+
+        [Fact]
+        public void LineSeparatorAndCase()
+        {
+            var e = new CStringExpression("Name=A\r\nb=2\r\n", "\n");
+            Assert.Equal("A", e.Get("Name"));
+            Assert.Null(e.Get("name"));
+            e.CaseSensitive = false;
+            Assert.Equal("A", e.Get("name"));
+            string buffer = "n=3;d=2.5";
+            var service = new CStringService();
+            Assert.Equal(3, service.GetExpressionInt(ref buffer, "n"));
+            Assert.Equal(2.5, service.GetExpressionDouble(ref buffer, "d", 0));
+        }
+    }
+}

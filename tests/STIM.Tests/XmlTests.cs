@@ -1,0 +1,46 @@
+using LORDELIX;
+using Xunit;
+
+namespace STIM.Tests
+{
+    public class XmlTests
+    {
+        const string Products = "<?xml version=\"1.0\"?><products><product id=\"a\" name=\"A\" type=\"2\"/><product id=\"b\" name=\"B\"/></products>";
+
+        [Fact]
+        public void ReadsElementsAndAttributesInOrder()
+        {
+            var xml = new CXML(Products);
+            var first = xml.GetFirstElement("*;");
+            Assert.Equal("product", first.Name());
+            Assert.Equal("a", first.Attribute("id").Value());
+            Assert.Equal(2, first.Attribute("type").Int());
+            Assert.Equal("B", xml.GetNextElement().Attribute("name").Value());
+            Assert.Null(xml.GetNextElement());
+        }
+
+        [Fact]
+        public void MissingTagsAndAttributesGiveNullOrDefault()
+        {
+            var xml = new CXML(Products);
+            Assert.Null(xml.GetFirstElement("products;files"));
+            var e = xml.GetFirstElement("products");
+            Assert.Null(e.Attribute("url").Value());
+            Assert.Equal("x", e.AtrributeValue("url", "x"));
+            Assert.False(e.Attribute("url").Bool());
+            Assert.Null(new CXML("<products></products>").GetFirstElement("*"));
+        }
+
+        [Fact]
+        public void WalksAttributesAndNestedTags()
+        {
+            var xml = new CXML("<?xml version=\"1.0\"?><root><files><file name=\"x.ex4\" action=\"copy\"/></files></root>");
+            var file = xml.GetFirstElement("root;files");
+            var a = file.GetFirstAtrribute();
+            Assert.Equal("name", a.Name());
+            Assert.Equal("x.ex4", a.Value());
+            Assert.Equal("copy", file.GetNextAtrribute().Value());
+            Assert.Null(file.GetNextAtrribute());
+        }
+    }
+}
