@@ -403,7 +403,7 @@ namespace STSPHP {
         }
 
         public static LicenseType GetLicenseType(string content) {
-            switch(LORDELIX.NamedArgs.StringService.Service.Get<string>(ref content,"l_type",null)) {
+            switch(LORDELIX.NamedArgs.StringService.Service.Get<string>(ref content,"l_type","")) {
                 case "sts": return LicenseType.STS;
                 case "mft": return LicenseType.Manufacturer;
                 case "stl": return LicenseType.Account_STL;

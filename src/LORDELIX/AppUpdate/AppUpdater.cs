@@ -142,7 +142,7 @@ namespace LORDELIX.AppUpdate {
 					error = "invalid path '" + rest + "'";
 					return null;
 				}
-				string full = Path.GetFullPath(baseDir).TrimEnd('\\') + "\\";
+				string full = Path.GetFullPath(Path.GetFullPath(baseDir).TrimEnd('\\') + "\\");
 				string combined = Path.GetFullPath(Path.Combine(full, rest));
 				if(!combined.StartsWith(full, StringComparison.OrdinalIgnoreCase) || combined.Length == full.Length) {
 					error = "path leaves its base folder '" + rest + "'";
@@ -498,7 +498,7 @@ namespace LORDELIX.AppUpdate {
 		// Only a subfolder of the main folder is ever deleted.
 		void ClearUpdateFolder() {
 			try {
-				string root = MainFolder + "\\";
+				string root = Path.GetFullPath(MainFolder + "\\");
 				if(UpdateFolder.Length > root.Length
 					&& UpdateFolder.StartsWith(root, StringComparison.OrdinalIgnoreCase)
 					&& Directory.Exists(UpdateFolder))
