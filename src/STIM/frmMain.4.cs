@@ -622,7 +622,7 @@ namespace STIM
                             // could not be resolved, the first terminal found counts.
                             if (IsStartedFromHost())
                             {
-                                if (callerApplicationDirectory != null && !this.SamePath(Path.GetDirectoryName(p_filename), callerApplicationDirectory))
+                                if (callerApplicationDirectory != null && !SamePath(Path.GetDirectoryName(p_filename), callerApplicationDirectory))
                                     continue;
                                 count++;
                                 if (int.TryParse(spid, out int parsedPid)) pid = parsedPid;
@@ -733,7 +733,7 @@ namespace STIM
                 {
                     var filename1 = this.GetProcessFilename(clsProcess).ToLower();
                     if (!string.IsNullOrEmpty(filename1) &&
-                        this.SamePath(Path.GetDirectoryName(filename1), callerApplicationDirectory) &&
+                        SamePath(Path.GetDirectoryName(filename1), callerApplicationDirectory) &&
                         string.Equals(Path.GetFileName(filename1), exefilename, StringComparison.OrdinalIgnoreCase))
                     {
                         try
