@@ -65,6 +65,16 @@ namespace STIM.Tests
                 Assert.Equal(new[] { "Stereo Vendor", "Miva Vendor" }, vendors.Select(n => n.Text));
                 Assert.Contains("StereoTrader 5", vendors.First().Nodes.Cast<TreeNode>().Select(n => n.Text));
                 Assert.DoesNotContain("StereoTrader 5 Beta", vendors.First().Nodes.Cast<TreeNode>().Select(n => n.Text));
+
+                var tree = Find<TreeView>(form, "tvProducts");
+                tree.SelectedNode = vendors.First();
+                Assert.False(forward.Enabled);
+                tree.SelectedNode = vendors.First().Nodes.Cast<TreeNode>().First(n => n.Text == "StereoTrader 5");
+                Application.DoEvents();
+                forward.PerformClick();
+                Application.DoEvents();
+                Assert.Equal(3, tabs.SelectedIndex);
+                Assert.Equal(new[] { "Basic", "Professional" }, Find<ListBox>(form, "lbProductEdition").Items.Cast<string>());
             }
         }
     }
