@@ -51,8 +51,8 @@ namespace STIM
             }
             for (int vi = 0; vi < STIMSystem.Vendors; vi++)
             {
-                string list = STIMSystem.LoadVendorData(vi, family) ? global::STSPHP.STSPHP.GetSTIMProducts(STIMSystem.Vendor[vi].Id, family) : null;
-                if (list == null || list.IndexOf("<products") < 0)
+                string list = STIMSystem.LoadVendorData(vi, family) ? STIMSystem.ProductList(vi, family) : null;
+                if (list == null)
                 {
                     warnings.Add(new UpdateNotice("VendorUnavailable", STIMSystem.Vendor[vi].Id));
                     continue;

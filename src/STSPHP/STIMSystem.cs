@@ -90,7 +90,8 @@ namespace STSPHP {
             }
         }
 
-        private static string ProductList(int vi, string pversion) {
+        /// <summary>A vendor's product list for a product version, null when there is none.</summary>
+        internal static string ProductList(int vi, string pversion) {
             string xml = STSPHP.GetSTIMProducts(Vendor[vi].Id, pversion);
             return xml != null && xml.IndexOf("<products") >= 0 ? xml : null;
         }
@@ -171,14 +172,16 @@ namespace STSPHP {
         /// be read; SetupError says why.
         /// </summary>
         private static bool Resolve(int vi, string pid, string setupfile, SetupXMLLevels levels, string pversion,
-                                    bool primary, ProductEditionSetup editions, List<SetupEntry> entries, StringBuilder content) {
+                                    bool primary, ProductEditionSetup editions, List<SetupEntry> entries, StringBuilder content,
+                                    string raw = null) {
             string url = GetVendorProductUrl(vi, pid, pversion);
             if(url == null) {
                 SetupError = "Product not found '" + pid + "'";
                 return false;
             }
             if(Commons.IsEmpty(setupfile)) setupfile = "setup.xml";
-            string raw = File.Exists(setupfile) ? File.ReadAllText(setupfile) : LORDELIX.Internet.HTTP.Get(url + setupfile, true);
+            if(raw == null)
+                raw = File.Exists(setupfile) ? File.ReadAllText(setupfile) : LORDELIX.Internet.HTTP.Get(url + setupfile, true);
             CXML xml = raw == null ? null : new CXML(raw);
             if(xml == null || xml.GetFirstElement("*;files") == null) {
                 SetupError = "Setup data could not be read for '" + pid + "'";
@@ -224,16 +227,16 @@ namespace STSPHP {
             SetupError = null;
             ProductEditionSetup setup = new ProductEditionSetup();
             StringBuilder content = new StringBuilder();
+            string url = GetVendorProductUrl(vi, pid, pversion);
+            string raw = url == null ? null : LORDELIX.Internet.HTTP.Get(url + "setup.xml", true);
+            if(raw == null) throw new EditionSetupException("Err_LoadEditions");
             try {
-                string url = GetVendorProductUrl(vi, pid, pversion);
-                string raw = url == null ? null : LORDELIX.Internet.HTTP.Get(url + "setup.xml", true);
-                if(raw == null) throw new EditionSetupException("Err_LoadEditions");
                 setup.ReadEditions(raw);
             }
             catch(System.Xml.XmlException) {
                 throw new EditionSetupException("Err_LoadEditions");
             }
-            if(!Resolve(vi, pid, null, SetupXMLLevels.All, pversion, true, setup, null, content))
+            if(!Resolve(vi, pid, null, SetupXMLLevels.All, pversion, true, setup, null, content, raw))
                 throw new EditionSetupException("Err_LoadEditions");
             setup.Complete(content.ToString());
             return setup;
