@@ -24,7 +24,7 @@ namespace STIM
             string download = target + ".download";
             if (!AppUpdater.DownloadHttps(url, download, 600000, out error))
                 return false;
-            if (!Updater.VerifyExecutable(download, false, true, out error) || !AppUpdater.ReplaceWithRename(download, target, out error))
+            if (!Updater.VerifyExecutable(download, false, false, out error) || !AppUpdater.ReplaceWithRename(download, target, out error))
             {
                 File.Delete(download);
                 return false;
