@@ -83,8 +83,11 @@ namespace STSPHP {
         public static void LoadProductInfo() {
             string pversion = STSPHP.ProductVersion;
             for(int i = 0; i < Vendors; i++) {
+                // Vendor data read for another version (GetVendorProductUrl, update catalogue)
+                // is read again, so that Url and the product list belong to the same version.
+                bool loaded = LoadVendorData(i, pversion);
                 if(Vendor[i].ProductInfoVersion == pversion) continue;
-                Vendor[i].ProductXML = LoadVendorData(i, pversion) ? ProductList(i, pversion) : null;
+                Vendor[i].ProductXML = loaded ? ProductList(i, pversion) : null;
                 Vendor[i].ProductInfo = Vendor[i].ProductXML == null ? null : new CXML(Vendor[i].ProductXML);
                 Vendor[i].ProductInfoVersion = pversion;
             }
@@ -166,22 +169,37 @@ namespace STSPHP {
         }
 
         /// <summary>
-        /// Reads a setup (a local file when setupfile names one, else setupfile or setup.xml under
-        /// the product URL) and returns its resolved files: each file element with an absolute
-        /// source URL, the files of included products for SetupXMLLevels.All. Null when it cannot
-        /// be read; SetupError says why.
+        /// The product URL and the text of a setup: a local file when setupfile names one, else
+        /// setupfile or setup.xml under the product URL (raw is null when that cannot be read).
+        /// False when the product is unknown; SetupError says so.
         /// </summary>
-        private static bool Resolve(int vi, string pid, string setupfile, SetupXMLLevels levels, string pversion,
-                                    bool primary, ProductEditionSetup editions, List<SetupEntry> entries, StringBuilder content,
-                                    string raw = null) {
-            string url = GetVendorProductUrl(vi, pid, pversion);
+        private static bool ReadSetup(int vi, string pid, string setupfile, string pversion, out string url, out string raw) {
+            raw = null;
+            url = GetVendorProductUrl(vi, pid, pversion);
             if(url == null) {
                 SetupError = "Product not found '" + pid + "'";
                 return false;
             }
-            if(Commons.IsEmpty(setupfile)) setupfile = "setup.xml";
-            if(raw == null)
-                raw = File.Exists(setupfile) ? File.ReadAllText(setupfile) : LORDELIX.Internet.HTTP.Get(url + setupfile, true);
+            if(!Commons.IsEmpty(setupfile) && File.Exists(setupfile)) raw = File.ReadAllText(setupfile);
+            else raw = LORDELIX.Internet.HTTP.Get(url + (Commons.IsEmpty(setupfile) ? "setup.xml" : setupfile), true);
+            return true;
+        }
+
+        /// <summary>Reads a product's setup and adds its resolved files (see AddFiles).</summary>
+        private static bool Resolve(int vi, string pid, string setupfile, SetupXMLLevels levels, string pversion,
+                                    bool primary, ProductEditionSetup editions, List<SetupEntry> entries, StringBuilder content) {
+            string url, raw;
+            return ReadSetup(vi, pid, setupfile, pversion, out url, out raw)
+                && AddFiles(vi, pid, url, raw, levels, pversion, primary, editions, entries, content);
+        }
+
+        /// <summary>
+        /// Adds the files of a setup to content: each file element with an absolute source URL,
+        /// and the files of included products for SetupXMLLevels.All. False when the setup
+        /// cannot be read; SetupError says why.
+        /// </summary>
+        private static bool AddFiles(int vi, string pid, string url, string raw, SetupXMLLevels levels, string pversion,
+                                     bool primary, ProductEditionSetup editions, List<SetupEntry> entries, StringBuilder content) {
             CXML xml = raw == null ? null : new CXML(raw);
             if(xml == null || xml.GetFirstElement("*;files") == null) {
                 SetupError = "Setup data could not be read for '" + pid + "'";
@@ -227,16 +245,15 @@ namespace STSPHP {
             SetupError = null;
             ProductEditionSetup setup = new ProductEditionSetup();
             StringBuilder content = new StringBuilder();
-            string url = GetVendorProductUrl(vi, pid, pversion);
-            string raw = url == null ? null : LORDELIX.Internet.HTTP.Get(url + "setup.xml", true);
-            if(raw == null) throw new EditionSetupException("Err_LoadEditions");
+            string url, raw;
+            if(!ReadSetup(vi, pid, null, pversion, out url, out raw) || raw == null) throw new EditionSetupException("Err_LoadEditions");
             try {
                 setup.ReadEditions(raw);
             }
             catch(System.Xml.XmlException) {
                 throw new EditionSetupException("Err_LoadEditions");
             }
-            if(!Resolve(vi, pid, null, SetupXMLLevels.All, pversion, true, setup, null, content, raw))
+            if(!AddFiles(vi, pid, url, raw, SetupXMLLevels.All, pversion, true, setup, null, content))
                 throw new EditionSetupException("Err_LoadEditions");
             setup.Complete(content.ToString());
             return setup;

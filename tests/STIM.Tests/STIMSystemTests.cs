@@ -80,6 +80,8 @@ namespace STIM.Tests
             Assert.NotNull(STIMSystem.GetProductNode(St, "st5ce", null));
             Assert.Null(STIMSystem.GetProductNode(St, "st5deploy", null));
             Assert.Equal("http://files.vendor.example/st/x26/stereotrader5/", STIMSystem.GetVendorProductUrl(St, "st5deploy", "x26"));
+            STIMSystem.LoadProductInfo();
+            Assert.Equal("http://files.vendor.example/st/299/", STIMSystem.Vendor[St].Url);
             STS.ProductVersion = "x26";
             Assert.True(STIMSystem.Reload());
             Assert.Contains("id=\"st5deploy\"", STIMSystem.Vendor[St].ProductXML);
@@ -96,8 +98,13 @@ namespace STIM.Tests
             Assert.Contains("pro.set", Files(editions.BuildInstallation("pro")));
             Assert.Equal("Err_NoEdition", Assert.Throws<EditionSetupException>(() => editions.BuildInstallation(null)).ResourceKey);
 
-            var withInclude = STIMSystem.LoadProductEditionSetup(St, "st4deploy", "x26");
-            var install = withInclude.BuildInstallation(null);
+            // A setup.xml in the current folder is no setup from the server.
+            string current = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(Stubs.TempFolder());
+            File.WriteAllText("setup.xml", "<root><files><file name=\"local.dat\" action=\"copy\"/></files></root>");
+            LORDELIX.CXML install;
+            try { install = STIMSystem.LoadProductEditionSetup(St, "st4deploy", "x26").BuildInstallation(null); }
+            finally { Directory.SetCurrentDirectory(current); }
             Assert.Equal(2, install.GetFirstElement("response").Attribute("cntfiles").Int());
             Assert.Contains("http://files.vendor.example/st/x26/stcommon/common.dat", Files(install));
 
