@@ -26,7 +26,7 @@ builder.WebHost.ConfigureKestrel(k =>
 });
 builder.Services.Configure<DotNetFileSystemOptions>(o => o.RootPath = Path.Combine(www, fileHost));
 builder.Services.Configure<FtpServerOptions>(o => { o.ServerAddress = "127.0.0.1"; o.Port = 2121; });
-builder.Services.AddSingleton<IMembershipProvider>(new Accounts(sts));
+builder.Services.AddSingleton<IMembershipProvider>(new Accounts(Vendors));
 builder.Services.AddFtpServer(b => b.UseDotNetFileSystem());
 var app = builder.Build();
 
@@ -57,7 +57,7 @@ app.MapPost("/sts/upload_binary.php", async (HttpContext c) =>
     var form = await c.Request.ReadFormAsync();
     string target = form["target"], name = form["targetfilename"];
     var file = form.Files.GetFile("file");
-    if (string.IsNullOrEmpty(key) || !Vendors().Any(v => Value(v, "upload_key") == key))
+    if (string.IsNullOrEmpty(key) || !Vendors().Any(v => v.GetValueOrDefault("upload_key") == key))
         return Results.Text("status=err;msg=invalid upload key;", statusCode: 403);
     if (file == null || string.IsNullOrEmpty(target) || string.IsNullOrEmpty(name) ||
         target.Split('/').Any(p => p == "" || p == "." || p == "..") || name.Contains('/') || name == "..")
@@ -146,8 +146,6 @@ string Answer(Dictionary<string, string> values) =>
 IEnumerable<Dictionary<string, string>> Vendors() =>
     Directory.GetFiles(Path.Combine(sts, "vendors"), "*.txt").Select(Read);
 
-static string Value(Dictionary<string, string> d, string key) => d.TryGetValue(key, out string v) ? v : null;
-
 static Dictionary<string, string> Read(string file)
 {
     var values = new Dictionary<string, string>();
@@ -163,21 +161,15 @@ static Dictionary<string, string> Read(string file)
 // FTP accounts: each vendor's ftp_user and ftp_pass.
 class Accounts : IMembershipProvider
 {
-    private readonly string m_sts;
-    public Accounts(string sts) { m_sts = sts; }
+    private readonly Func<IEnumerable<Dictionary<string, string>>> m_vendors;
+    public Accounts(Func<IEnumerable<Dictionary<string, string>>> vendors) { m_vendors = vendors; }
 
     public Task<MemberValidationResult> ValidateUserAsync(string username, string password)
     {
-        foreach (string file in Directory.GetFiles(Path.Combine(m_sts, "vendors"), "*.txt"))
-        {
-            var lines = File.ReadAllLines(file);
-            if (lines.Contains("ftp_user=" + username) && lines.Contains("ftp_pass=" + password))
-            {
-                var identity = new ClaimsIdentity("ftp");
-                identity.AddClaim(new Claim(ClaimTypes.Name, username));
-                return Task.FromResult(new MemberValidationResult(MemberValidationStatus.AuthenticatedUser, new ClaimsPrincipal(identity)));
-            }
-        }
-        return Task.FromResult(new MemberValidationResult(MemberValidationStatus.InvalidLogin));
+        if (!m_vendors().Any(v => v.GetValueOrDefault("ftp_user") == username && v.GetValueOrDefault("ftp_pass") == password))
+            return Task.FromResult(new MemberValidationResult(MemberValidationStatus.InvalidLogin));
+        var identity = new ClaimsIdentity("ftp");
+        identity.AddClaim(new Claim(ClaimTypes.Name, username));
+        return Task.FromResult(new MemberValidationResult(MemberValidationStatus.AuthenticatedUser, new ClaimsPrincipal(identity)));
     }
 }
