@@ -183,6 +183,7 @@ namespace LORDELIX
 
         public void Assign(string name, string content)
         {
+            m_name = name;
             m_content = content;
         }
 

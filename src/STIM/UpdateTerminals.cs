@@ -61,6 +61,7 @@ namespace STIM
             {
                 using (process)
                 {
+                    if (process.SessionId != ProcessScope.ReadSessionId()) continue;
                     string file;
                     try { file = process.MainModule.FileName; }
                     catch (Exception ex) { return new ShutdownIssue(exeName, ShutdownFailure.InspectionFailed, process.Id, ex); }

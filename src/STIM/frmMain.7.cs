@@ -835,7 +835,7 @@ namespace STIM
 		[DllImport("advapi32.dll", SetLastError = true)]
 		private static extern bool OpenProcessToken(Microsoft.Win32.SafeHandles.SafeProcessHandle process, uint access, out SafeAccessTokenHandle token);
 
-		private static int ReadSessionId()
+		internal static int ReadSessionId()
 		{
 			using (Process process = Process.GetCurrentProcess())
 			{

@@ -312,7 +312,7 @@ namespace STSPHP
             {
                 // Product XML must be a clean setup.xml loading
                 if (Commons.IsEmpty(m_sts_productsetupfile)) m_sts_productsetupfile = "setup.xml";
-                CXML x = new CXML(LORDELIX.Internet.HTTP.Get(vendorproducturl + m_sts_productsetupfile, true));
+                CXML x = new CXML(LORDELIX.Internet.HTTP.Get(vendorproducturl + m_sts_productsetupfile, true) ?? "");
                 if (x.GetFirstElement("*;files") != null)
                 {
                     return true;

@@ -140,7 +140,7 @@ namespace STSPHP {
             if(data == null) return false;
             ids = new CArrayString();
             values = new CArrayString();
-            foreach(string item in new CArgs(data.ToString(), ";")) {
+            foreach(string item in new CArgs(data._Buffer, ";")) {
                 int eq = item.IndexOf('=');
                 if(eq <= 0 || item.Substring(0, eq) == "status") continue;
                 ids.Add(item.Substring(0, eq));

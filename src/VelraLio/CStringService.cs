@@ -30,12 +30,12 @@ namespace VelraLio
 
         public int GetExpressionInt(ref string buffer, string expression, int defaultvalue = 0)
         {
-            return LORDELIX.Common.Commons.ToInt(this.GetExpression(ref buffer, expression), defaultvalue);
+            return LORDELIX.Conversion.TryConvert.ToInt(this.GetExpression(ref buffer, expression), defaultvalue);
         }
 
         public double GetExpressionDouble(ref string buffer, string expression, double defaultvalue)
         {
-            return LORDELIX.Common.Commons.ToDouble(this.GetExpression(ref buffer, expression), defaultvalue);
+            return LORDELIX.Conversion.TryConvert.ToDouble(this.GetExpression(ref buffer, expression), defaultvalue);
         }
 
         /// <summary>
@@ -140,7 +140,7 @@ namespace VelraLio
 
             if (remove)
             {
-                buffer = buffer.Substring(0, i) + buffer.Substring(e + 1);
+                buffer = buffer.Substring(0, i) + buffer.Substring(e + right.Length);
             }
             return result;
         }
@@ -179,15 +179,17 @@ namespace VelraLio
 
             //check if expression already added, if added, remove and re-add together with settings
             int p = buffer.IndexOf(this.Separator + expression);
-            if (p < 0 && removeexp == false)
+            bool found = p >= 0 || buffer.IndexOf(expression) == 0;
+            if (!found && removeexp == false)
             {
                 buffer = buffer + expression + args;
                 return true;
             }
              
-            // p is moved from the separator to the key, and e is the separator that ends this
-            // entry. An entry with no trailing separator cannot be replaced and returns false.
-            if(p >= 0)
+            // p is moved from the separator to the key (from -1, an imaginary separator, for a key at
+            // the start), and e is the separator that ends this entry. An entry with no trailing
+            // separator cannot be replaced and returns false.
+            if(found)
             { 
                 //found it
                 p++;

@@ -48,8 +48,10 @@ namespace STIM.Tests
             var read = new CLineArray { FileName = file };
             Assert.True(read.ReadFromFile());
             Assert.Equal(3, read.Length);
+            Assert.False(read.IsEof());
             Assert.Equal("one", read.Read());
             Assert.Equal("two", read.Read(2));
+            Assert.True(read.IsEof());
             Assert.Null(read.Read());
             Assert.False(new CLineArray { FileName = file + ".missing" }.ReadFromFile());
         }

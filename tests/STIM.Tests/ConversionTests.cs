@@ -31,6 +31,9 @@ namespace STIM.Tests
             var args = new LORDELIX.NamedArgs.CArgs();
             args.AddUnixTime(day);
             Assert.Equal(day, args.GetDateTime(0));
+            Assert.Equal(255, Color.Red.ToLongRGB());
+            args.AddColorRGB(Color.Red);
+            Assert.Equal(Color.Red.ToArgb(), args.GetColorRGB(1).ToArgb());
         }
 
         [Fact]
@@ -44,6 +47,8 @@ namespace STIM.Tests
             Assert.Equal("1.25", price.ToString());
             var p = new PriceDouble { Digits = 2, Value = 1.006 };
             Assert.Equal(1.01, p.Value);
+            Assert.Equal("1.01", p.ToString());
+            Assert.Equal("1.235", new Price { Digits = 3, Value = 1.23456m }.ToString());
         }
     }
 }

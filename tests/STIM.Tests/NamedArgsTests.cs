@@ -34,6 +34,17 @@ namespace STIM.Tests
         }
 
         [Fact]
+        public void EmptyValueAtTheEndOfTheBuffer()
+        {
+            var args = new CNamedArgs("a=1;");
+            args.Set<string>("note", null);
+            Assert.Equal("", args.Get("note"));
+            Assert.True(args.IsDefined("note"));
+            args.Set("note", "x");
+            Assert.Equal("x", args.Get("note"));
+        }
+
+        [Fact]
         public void ChangeTrackingSeesOnlyRealChanges()
         {
             var v = new CNamedArgsV();

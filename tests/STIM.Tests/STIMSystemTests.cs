@@ -53,6 +53,9 @@ namespace STIM.Tests
             Assert.True(connect.LoadVendorVars("MT5"));
             Assert.Equal("terminal64.exe", connect.GetVendorVar("terminal"));
             Assert.Equal("MQL5/terminal64.exe %x%", connect.ApplyVendorVars("%mql%/%terminal% %x%"));
+            Assert.True(STIMSystem.GetVendorVars(St, "MT5", out var ids, out var values, "x26"));
+            Assert.Equal("terminal;mql", ids.ToString(";"));
+            Assert.Equal("terminal64.exe;MQL5", values.ToString(";"));
         }
 
         [Fact]
@@ -69,6 +72,9 @@ namespace STIM.Tests
             Assert.Equal("Invalid product version", connect.LastError);
             Assert.True(connect.SelectProduct("x26_stcommon"));
             Assert.Equal("x26", connect.ProductVersion);
+            connect.ProductSetupFile = "missing.xml";
+            Assert.False(connect.SelectProduct());
+            Assert.Equal("Setup data not found by 'missing.xml'", connect.LastError);
         }
 
         [Fact]

@@ -30,6 +30,23 @@ namespace STIM.Tests
             var service = new CStringService();
             Assert.Equal(3, service.GetExpressionInt(ref buffer, "n"));
             Assert.Equal(2.5, service.GetExpressionDouble(ref buffer, "d", 0));
+            Assert.Equal(7, service.GetExpressionInt(ref buffer, "nope", 7));
+            Assert.Equal(9.5, service.GetExpressionDouble(ref buffer, "nope", 9.5));
+        }
+
+        [Fact]
+        public void ServiceSetsTheFirstKeyAndCutsBetweenMarkers()
+        {
+            var service = new CStringService();
+            string buffer = "user=bob;path=x;";
+            Assert.True(service.SetExpression(ref buffer, "user", "al"));
+            Assert.Equal("path=x;user=al;", buffer);
+            buffer = "user=bob;path=x;";
+            Assert.True(service.SetExpression(ref buffer, "user"));
+            Assert.Null(service.GetExpression(ref buffer, "user"));
+            buffer = "a<<v>>b";
+            Assert.Equal("v", service.GetStringBetween(ref buffer, "<<", ">>", true));
+            Assert.Equal("ab", buffer);
         }
     }
 }

@@ -41,6 +41,8 @@ namespace STIM.Tests
             Assert.Equal("x.ex4", a.Value());
             Assert.Equal("copy", file.GetNextAtrribute().Value());
             Assert.Null(file.GetNextAtrribute());
+            file.Assign("folder", "path=\"x\"");
+            Assert.Equal("folder", file.Name());
         }
     }
 }

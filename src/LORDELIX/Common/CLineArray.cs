@@ -208,7 +208,7 @@ namespace LORDELIX.Common
 		
 		public bool IsEof()
 		{
-			return(index <= m_total);
+			return(index >= m_total);
 		}
 	}
 }

@@ -109,6 +109,7 @@ namespace LORDELIX.Conversion {
 			set {
 				m_digits = value;
 				m_ticksize = 0;
+				m_format = "F" + m_digits;
 			}
 		}
 
@@ -152,6 +153,7 @@ namespace LORDELIX.Conversion {
 			set {
 				m_digits = value;
 				m_ticksize = 0;
+				m_format = "F" + m_digits;
 			}
 		}
 

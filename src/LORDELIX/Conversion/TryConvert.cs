@@ -460,11 +460,12 @@ namespace LORDELIX.Conversion
             return (color.A << 24) | (color.R << 16) | (color.G << 8) | color.B;
         }
         /// <summary>
-        /// Red always goes in bits 16-23 here, whatever ColorLongMQLCompatible says, so with that
-        /// flag set ToColorRGB reads the result back with red and blue swapped.
+        /// With ColorLongMQLCompatible set, red goes in the low byte and blue in bits 16-23, as
+        /// ToColorRGB reads it back.
         /// </summary>
         public static long ToLongRGB(this System.Drawing.Color color)
         {
+            if (ColorLongMQLCompatible) return (color.B << 16) | (color.G << 8) | color.R;
             return (color.R << 16) | (color.G << 8) | color.B;
         }
         public static System.Drawing.Color ToColorARGB(long color_argb)

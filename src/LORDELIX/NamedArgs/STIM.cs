@@ -80,7 +80,7 @@ namespace LORDELIX.NamedArgs
             // A double quote right after the assign character starts a quoted value, which may
             // contain the separator. The offset here and pvalue below both assume AssignChar is
             // one character.
-            if (buffer.Substring((p + varlen + 1), 1) == _hyphen)
+            if (buffer.Substring(p + varlen + 1).StartsWith(_hyphen, StringComparison.Ordinal))
             {
                 // komplizierter fall
                 p = p + 1;
@@ -114,7 +114,7 @@ namespace LORDELIX.NamedArgs
             }
             // Example: in "a=1;bb=22" for "bb", p is 4, pend 8 and pvalue 7, giving "22".
             pvalue = p + varlen + 1;
-            if (pvalue >= buffer.Length)
+            if (pvalue > buffer.Length)
             {
                 System.Console.WriteLine("NamedArgs 649: Empty expression at end of string. Return false?: " + varName);
                 return false;
