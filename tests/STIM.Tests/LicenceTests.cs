@@ -10,7 +10,7 @@ namespace STIM.Tests
         [Fact]
         public void LicenceServerRefusesAndNoLicenceIsReported()
         {
-            var product = new STSProduct { VendorId = "st", ProductId = "st5deploy", ProductName = "StereoTrader 5", LicenseKeys = "KEY-1", ProductBuild = 2601 };
+            var product = new STSProduct { VendorId = "st", ProductId = "st5deploy", ProductName = "Sample Panel 5", LicenseKeys = "KEY-1", ProductBuild = 2601 };
             Assert.Equal(VerificationStatus.NoLicense, product.Verify(VerificationMode.Both, false));
             Assert.Equal(LicenseStatus.Invalid, product.LicenseStatus);
             Assert.Equal(VersionStatus.None, product.VersionStatus);

@@ -37,14 +37,14 @@ namespace STIM.Tests
         public void LicencesAreLoadedAndAcceptedByHash()
         {
             bool notFound;
-            var eula = EulaRecords.Load("http://files.vendor.example/st/x26/stereotrader5/eula.rtf", out notFound);
+            var eula = EulaRecords.Load("http://files.vendor.example/st/x26/panel5/eula.rtf", out notFound);
             Assert.False(notFound);
             Assert.Equal(64, eula.Hash.Length);
-            Assert.Null(EulaRecords.Load("http://files.vendor.example/st/x26/stereotrader4/eula.rtf", out notFound));
+            Assert.Null(EulaRecords.Load("http://files.vendor.example/st/x26/panel4/eula.rtf", out notFound));
             Assert.True(notFound);
             using (Stubs.Offline("files.vendor.example"))
             {
-                Assert.Null(EulaRecords.Load("http://files.vendor.example/st/x26/stereotrader5/eula.rtf", out notFound));
+                Assert.Null(EulaRecords.Load("http://files.vendor.example/st/x26/panel5/eula.rtf", out notFound));
                 Assert.False(notFound);
             }
             string store = Path.Combine(Stubs.TempFolder(), "Licenses");
@@ -62,7 +62,7 @@ namespace STIM.Tests
             Assert.Empty(warnings);
             Assert.Equal("beta", products.Single(p => p.Id == "st5beta").Channel);
             var st5 = products.Single(p => p.Id == "st5deploy");
-            Assert.Equal(("release", 2601, "stereotrader5", "st"), (st5.Channel, st5.Build, st5.LocalName, st5.VendorId));
+            Assert.Equal(("release", 2601, "panel5", "st"), (st5.Channel, st5.Build, st5.LocalName, st5.VendorId));
             Assert.Empty(FamilyUpdateCatalog.Load("x27", out warnings));
             Assert.Equal(new[] { "VendorUnavailable", "VendorUnavailable" }, warnings.Select(w => w.Key));
         }

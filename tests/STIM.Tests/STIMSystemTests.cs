@@ -32,7 +32,7 @@ namespace STIM.Tests
             Assert.True(STIMSystem.ReadLocalDev(Path.Combine(Stubs.Root, "local_dev.ini")));
             var connect = new STIMConnect { VendorId = "st", VendorPass = "st-secret", ProductVersion = "x26" };
             Assert.True(connect.SelectProduct("stcommon"), connect.LastError);
-            Assert.Equal("ST Common Files", connect.GetProductAttribute("name"));
+            Assert.Equal("Sample Common Files", connect.GetProductAttribute("name"));
             Assert.Contains("http://files.vendor.example/st/x26/stcommon/common.dat", connect.GetSetupXML(STIMSystem.SetupXMLLevels.All).GetFirstElement("root;files").Attribute("source").Value());
 
             string dir = Stubs.TempFolder(), current = Directory.GetCurrentDirectory();
@@ -85,7 +85,7 @@ namespace STIM.Tests
             Assert.Equal("http://files.vendor.example/st/299/", STIMSystem.Vendor[St].Url);
             Assert.NotNull(STIMSystem.GetProductNode(St, "st5ce", null));
             Assert.Null(STIMSystem.GetProductNode(St, "st5deploy", null));
-            Assert.Equal("http://files.vendor.example/st/x26/stereotrader5/", STIMSystem.GetVendorProductUrl(St, "st5deploy", "x26"));
+            Assert.Equal("http://files.vendor.example/st/x26/panel5/", STIMSystem.GetVendorProductUrl(St, "st5deploy", "x26"));
             STIMSystem.LoadProductInfo();
             Assert.Equal("http://files.vendor.example/st/299/", STIMSystem.Vendor[St].Url);
             STS.ProductVersion = "x26";

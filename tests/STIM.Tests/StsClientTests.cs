@@ -13,11 +13,11 @@ namespace STIM.Tests
             Assert.Contains("vendors=st,mv;", STS.GetSTIMInitData());
             Assert.Contains("url=http://files.vendor.example/st/x26/;", STS.GetVendorData("st", null, null, "x26"));
             Assert.Contains("id=\"st5ce\"", STS.GetSTIMProducts("st", "299"));
-            Assert.Contains("url=http://files.vendor.example/st/x26/stereotrader5/;", STS.GetVendorProductUrl("st", "st5deploy", null, null, "x26"));
+            Assert.Contains("url=http://files.vendor.example/st/x26/panel5/;", STS.GetVendorProductUrl("st", "st5deploy", null, null, "x26"));
             Assert.Contains("terminal=terminal64.exe;", STS.GetVendorVar("st", "*", "MT5"));
             Assert.Contains("minbuild=100;", STS.GetVar("minbuild", "stim"));
             Assert.Contains("channel=release;", STS.GetProductVars("st", "st5deploy"));
-            Assert.Contains("name=StereoTrader License;", STS.GetSTLProductName("17"));
+            Assert.Contains("name=Sample Panel Licence;", STS.GetSTLProductName("17"));
             Assert.True(STS.VerifyUser("st", "st-secret"));
             Assert.False(STS.VerifyUser("st", "wrong"));
             Assert.False(STS.VerifyUser(null, "st-secret"));

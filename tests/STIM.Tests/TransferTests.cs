@@ -13,7 +13,7 @@ namespace STIM.Tests
             Assert.StartsWith("<?xml", HTTP.Get("https://files.vendor.example/stim/config.xml"));
             Assert.Null(HTTP.Get("http://files.vendor.example/none.txt"));
             string dir = Stubs.TempFolder();
-            Assert.True(HTTP.DownLoad(Path.Combine(dir, "e.rtf"), "http://files.vendor.example/st/x26/stereotrader5/eula.rtf"));
+            Assert.True(HTTP.DownLoad(Path.Combine(dir, "e.rtf"), "http://files.vendor.example/st/x26/panel5/eula.rtf"));
             Assert.Contains("licence agreement", File.ReadAllText(Path.Combine(dir, "e.rtf")));
             Assert.Equal("a b/c", HTTP.URLDecode(HTTP.URLEncode("a b/c")));
 

@@ -110,8 +110,8 @@ namespace STIM.Tests
                 Forward(form);
                 Assert.Equal(2, Page(form));
                 var vendors = Find<TreeView>(form, "tvProducts").Nodes.Cast<TreeNode>();
-                Assert.Equal(new[] { "Stereo Vendor", "Miva Vendor" }, vendors.Select(n => n.Text));
-                Assert.DoesNotContain("StereoTrader 5 Beta", vendors.First().Nodes.Cast<TreeNode>().Select(n => n.Text));
+                Assert.Equal(new[] { "Sample Vendor", "Grid Vendor" }, vendors.Select(n => n.Text));
+                Assert.DoesNotContain("Sample Panel 5 Beta", vendors.First().Nodes.Cast<TreeNode>().Select(n => n.Text));
             }
         }
 
@@ -131,7 +131,7 @@ namespace STIM.Tests
             using (var form = Start(terminal))
             {
                 Assert.Equal(2, Page(form));
-                Assert.Equal("StereoTrader 5", Find<TreeView>(form, "tvProducts").SelectedNode.Text);
+                Assert.Equal("Sample Panel 5", Find<TreeView>(form, "tvProducts").SelectedNode.Text);
                 Assert.Equal(new[] { data }, Find<CheckedListBox>(form, "lbTargets").Items.Cast<string>().Select(Path.GetFullPath));
             }
         }
@@ -145,7 +145,7 @@ namespace STIM.Tests
                 var version = Find<ComboBox>(form, "cmbVersion");
                 var tree = Find<TreeView>(form, "tvProducts");
                 version.SelectedIndex = 1;
-                Assert.Equal(new[] { "StereoTrader 5 CE" }, tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+                Assert.Equal(new[] { "Sample Panel 5 Community" }, tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
                 using (Stubs.Offline("sts.primary-host.example", "sts.mirror-one.example", "sts.mirror-two.example"))
                 {
                     Assert.Equal(new[] { "Product data could not be reloaded." }, Dialogs(() => version.SelectedIndex = 0));
@@ -153,7 +153,7 @@ namespace STIM.Tests
                 }
                 version.SelectedIndex = 1;
                 version.SelectedIndex = 0;
-                Assert.Equal("StereoTrader 5", tree.Nodes[0].Nodes[0].Text);
+                Assert.Equal("Sample Panel 5", tree.Nodes[0].Nodes[0].Text);
             }
         }
 
@@ -171,7 +171,7 @@ namespace STIM.Tests
                 Find<TextBox>(form, "tbCode").Text = "beta26";
                 Forward(form);
                 Assert.Equal(2, Page(form));
-                Assert.Equal(new[] { "StereoTrader 5 Beta" }, Find<TreeView>(form, "tvProducts").Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+                Assert.Equal(new[] { "Sample Panel 5 Beta" }, Find<TreeView>(form, "tvProducts").Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
             }
         }
 
@@ -184,9 +184,9 @@ namespace STIM.Tests
                 var tree = Find<TreeView>(form, "tvProducts");
                 tree.SelectedNode = tree.Nodes[0];
                 Assert.False(Find<Button>(form, "btnForward").Enabled);
-                Product(form, "StereoTrader 5");
+                Product(form, "Sample Panel 5");
                 Assert.Equal("V 2.6 / Build 2601", Find<Label>(form, "lblPBuild").Text);
-                Assert.Equal("Stereo Vendor", Find<Label>(form, "lblPVendorname").Text);
+                Assert.Equal("Sample Vendor", Find<Label>(form, "lblPVendorname").Text);
                 Assert.True(Find<LinkLabel>(form, "linkPurchase").Visible);
                 string shown = null;
                 var whatsNew = Find<Label>(form, "label1");
@@ -206,7 +206,7 @@ namespace STIM.Tests
             using (var form = Start())
             {
                 ToProducts(form);
-                Product(form, "StereoTrader 5");
+                Product(form, "Sample Panel 5");
                 Forward(form);
                 Assert.Equal(3, Page(form));
                 Assert.Equal(new[] { "Basic", "Professional" }, Find<ListBox>(form, "lbProductEdition").Items.Cast<string>());
@@ -221,7 +221,7 @@ namespace STIM.Tests
                 targets.SetItemChecked(0, true);
                 Forward(form);
                 Assert.Equal(6, Page(form));
-                Assert.Contains("StereoTrader 5 licence agreement.", Find<RichTextBox>(form, "license_rtf").Text);
+                Assert.Contains("Sample Panel 5 licence agreement.", Find<RichTextBox>(form, "license_rtf").Text);
                 Assert.Equal(new[] { "Please accept the licence agreement." }, Forward(form));
                 Find<CheckBox>(form, "license_accept").Checked = true;
                 // The record in the product catalogue needs Windows (DESIGN.md 5), so the run ends "Cancelled".
@@ -232,9 +232,9 @@ namespace STIM.Tests
                 Assert.Contains("The installation could not be recorded.", protocol);
                 Assert.Empty(protocol.Except(File.ReadAllLines(Path.Combine(Program.LogDirectory, "STIM_Log.txt"))));
             }
-            Assert.Equal("edition=pro\n", File.ReadAllText(Path.Combine(data, "MQL5", "Files", "StereoTrader", "st_config.set")));
-            Assert.True(File.Exists(Path.Combine(data, "MQL5", "Experts", "StereoTrader.ex5")));
-            Assert.True(File.Exists(Path.Combine(data, "MQL5", "Files", "StereoTrader", "readme.txt")));
+            Assert.Equal("edition=pro\n", File.ReadAllText(Path.Combine(data, "MQL5", "Files", "Panel", "st_config.set")));
+            Assert.True(File.Exists(Path.Combine(data, "MQL5", "Experts", "Panel.ex5")));
+            Assert.True(File.Exists(Path.Combine(data, "MQL5", "Files", "Panel", "readme.txt")));
             Assert.True(File.Exists(Path.Combine(terminal, "Common", "Files", "STMTx", "STIM2", "STIM.exe")));
         }
 
@@ -245,7 +245,7 @@ namespace STIM.Tests
             using (var form = Start())
             {
                 ToProducts(form);
-                Product(form, "ST Common Files");
+                Product(form, "Sample Common Files");
                 Forward(form);
                 Assert.Equal(5, Page(form));
                 Assert.False(Find<CheckedListBox>(form, "lbTargets").Visible);
@@ -264,7 +264,7 @@ namespace STIM.Tests
             using (var form = Start())
             {
                 ToProducts(form);
-                Product(form, "Miva Grid");
+                Product(form, "Grid Tool");
                 Forward(form);
                 Dialogs(Find<Button>(form, "btnAdd").PerformClick, dialog =>
                 {
@@ -280,14 +280,14 @@ namespace STIM.Tests
         [Fact]
         public void SetupThatCannotBeReadStopsTheWizard()
         {
-            string setup = Stubs.FileArea("mv", "x26", "mvgrid", "setup.xml");
+            string setup = Stubs.FileArea("mv", "x26", "gridtool", "setup.xml");
             File.Move(setup, setup + ".off");
             try
             {
                 using (var form = Start())
                 {
                     ToProducts(form);
-                    Product(form, "Miva Grid");
+                    Product(form, "Grid Tool");
                     Assert.Equal(new[] { "The product setup could not be loaded." }, Forward(form));
                     Assert.Equal(2, Page(form));
                 }
@@ -306,7 +306,7 @@ namespace STIM.Tests
                 using (var form = Start("vendor_id=st;vendor_pass=st-secret;local_dev=" + Path.Combine(Stubs.Root, "local_dev.ini")))
                 {
                     ToProducts(form);
-                    Product(form, "ST Common Files");
+                    Product(form, "Sample Common Files");
                     var deploy = Find<Button>(form, "btnDeploy");
                     Assert.True(deploy.Visible);
                     Action<Form> serverSetup = dialog => Press(dialog, "No", "OK");
