@@ -140,11 +140,10 @@ namespace STSPHP {
             if(data == null) return false;
             ids = new CArrayString();
             values = new CArrayString();
-            foreach(string item in new CArgs(data._Buffer, ";")) {
-                int eq = item.IndexOf('=');
-                if(eq <= 0 || item.Substring(0, eq) == "status") continue;
-                ids.Add(item.Substring(0, eq));
-                values.Add(item.Substring(eq + 1));
+            for(string name = data.First(); name != null; name = data.GetNext()) {
+                if(name == "status") continue;
+                ids.Add(name);
+                values.Add(data.Get(name));
             }
             return true;
         }
