@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using LORDELIX.AppUpdate;
 using Xunit;
@@ -10,11 +12,12 @@ namespace STIM.Tests
     {
         readonly List<string> log = new List<string>();
 
-        AppUpdater Updater(string main, bool checkOnly = false) => new AppUpdater(new AppUpdaterOptions
+        AppUpdater Updater(string main, bool checkOnly = false, bool startedByUpdate = false) => new AppUpdater(new AppUpdaterOptions
         {
             MainFolder = main,
             ResourceAssembly = typeof(AppUpdaterTests).Assembly,
             CheckOnly = checkOnly,
+            StartedByUpdate = startedByUpdate,
             HandshakeTimeoutMs = 500,
             Log = log.Add,
         });
@@ -35,6 +38,19 @@ namespace STIM.Tests
             Assert.True(log.Contains("rollback done, previous version restored"), string.Join("|", log));
             Assert.Equal("notes of build 1", File.ReadAllText(Path.Combine(main, "notes.txt")));
             Assert.False(Directory.Exists(Path.Combine(main, "Update")));
+
+            // The new version (app_exe) starts but never confirms: it is ended before the rollback.
+            string app = Path.Combine(main, "app.sh");
+            File.WriteAllText(app, "#!/bin/sh\necho $$ > pid\nexec sleep 30\n");
+            Process.Start("chmod", "+x " + app).WaitForExit();
+            Assert.False(Updater(main).CheckAndUpdate());
+            Assert.Contains("no confirmation of the new version within 0 s", log);
+            Assert.Throws<ArgumentException>(() => Process.GetProcessById(int.Parse(File.ReadAllText(Path.Combine(main, "pid")).Trim())));
+
+            // A start by the update keeps the backups until the updater has its confirmation.
+            File.WriteAllText(Path.Combine(main, "notes.txt.old"), "notes of build 0");
+            Assert.False(Updater(main, false, true).CheckAndUpdate());
+            Assert.True(File.Exists(Path.Combine(main, "notes.txt.old")));
         }
 
         [Fact]

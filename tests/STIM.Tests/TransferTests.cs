@@ -16,6 +16,10 @@ namespace STIM.Tests
             Assert.True(HTTP.DownLoad(Path.Combine(dir, "e.rtf"), "http://files.vendor.example/st/x26/panel5/eula.rtf"));
             Assert.Contains("licence agreement", File.ReadAllText(Path.Combine(dir, "e.rtf")));
             Assert.Equal("a b/c", HTTP.URLDecode(HTTP.URLEncode("a b/c")));
+            // An https URL is first asked for over https, and the reply comes back in the buffer.
+            string reply = "a=1";
+            Assert.True(HTTP.PostContent(ref reply, "https://sts.mirror-two.example:443/sts/stl_upload.php"));
+            Assert.Equal("status=err;msg=no file;", reply);
 
             var ftp = new CFTP();
             ftp.Setup("127.0.0.1:2121", "stdeploy", "st-ftp-pass");

@@ -44,7 +44,8 @@ namespace LORDELIX.AppUpdate {
 		public bool CheckOnly;
 
 		// True when this application instance has been started by the updater for an updated version.
-		// The startup check is skipped then, so a repeated start cannot lead to an update loop.
+		// The startup check is skipped then, so a repeated start cannot lead to an update loop, and the
+		// backups of the old version are kept for a rollback.
 		public bool StartedByUpdate;
 
 		// Called before anything is downloaded or replaced.
@@ -238,9 +239,11 @@ namespace LORDELIX.AppUpdate {
 		// Startup: remove leftovers of a previous update
 		// ------------------------------------------------------------------
 
+		// An instance started by an update keeps them: the waiting updater still needs the backups
+		// for a rollback until the start is confirmed.
 		public void CleanupOldFiles() {
 			try {
-				if(m_embedded == null) return;
+				if(m_embedded == null || m_opt.StartedByUpdate) return;
 				string error;
 				var targets = new List<string>();
 				var copies = ReadCopies(m_embedded, out error);
@@ -450,8 +453,9 @@ namespace LORDELIX.AppUpdate {
 
 			using(var okEvent = new EventWaitHandle(false, EventResetMode.ManualReset, kernel + "_UpdateOk_" + token))
 			using(var failEvent = new EventWaitHandle(false, EventResetMode.ManualReset, kernel + "_UpdateFail_" + token)) {
+				Process started;
 				try {
-					Process.Start(new ProcessStartInfo(appExe,
+					started = Process.Start(new ProcessStartInfo(appExe,
 						m_opt.BuildRestartArguments != null
 							? m_opt.BuildRestartArguments(targetBuild.ToString(), token)
 							: "") { UseShellExecute = false, WorkingDirectory = MainFolder });
@@ -471,6 +475,8 @@ namespace LORDELIX.AppUpdate {
 				Log(result == 1
 					? "new version reported a different build than expected"
 					: "no confirmation of the new version within " + (m_opt.HandshakeTimeoutMs / 1000) + " s");
+				// The unconfirmed new version must not run on while its files are rolled back.
+				try { if(!started.HasExited) { started.Kill(); started.WaitForExit(); } } catch { }
 				Rollback(ops);
 				ClearUpdateFolder();
 				return false;

@@ -31,7 +31,7 @@ namespace LORDELIX.Internet {
 			}
 
 			try {
-				url = CheckUrl(url);
+				url = CheckUrl(url, false);
 				HttpWebRequest wrGETURL = (HttpWebRequest)WebRequest.Create(url);
 				ApplyTimeOut(ref wrGETURL);
 				Stream objStream = ((HttpWebResponse)wrGETURL.GetResponse()).GetResponseStream();
@@ -42,6 +42,7 @@ namespace LORDELIX.Internet {
 				url = CheckUrl(url);
 				try {
 					HttpWebRequest wrGETURL = (HttpWebRequest)WebRequest.Create(url);
+					ApplyTimeOut(ref wrGETURL);
 					Stream objStream = ((HttpWebResponse)wrGETURL.GetResponse()).GetResponseStream();
 					string responsefromserver = new StreamReader(objStream, Encoding.UTF8).ReadToEnd();
 					objStream.Close();
@@ -54,7 +55,7 @@ namespace LORDELIX.Internet {
 
 		/// <summary>Downloads a file to a local path. Retries with the other protocol on first failure.</summary>
 		public static bool DownLoad(string targetfile, string url) {
-			url = CheckUrl(url);
+			url = CheckUrl(url, false);
 			WebClient objWebClient = new WebClient();
 			try {
 				CreateLocalFolders(targetfile);
@@ -109,7 +110,7 @@ namespace LORDELIX.Internet {
 
 		/// <summary>Uploads a local file to url and ignores the server response body.</summary>
 		public static bool PostFileBool(string filename, string url = null) {
-			url = CheckUrl(url);
+			url = CheckUrl(url, false);
 			WebClient objWebClient = new WebClient();
 			objWebClient.Headers.Add("Content-Type", "binary/octet-stream");
 			bool success;
@@ -130,7 +131,7 @@ namespace LORDELIX.Internet {
 		}
 
 		public static string PostFile(string filename, string url = null) {
-			url = CheckUrl(url);
+			url = CheckUrl(url, false);
 			WebClient objWebClient = new WebClient();
 			objWebClient.Headers.Add("Content-Type", "binary/octet-stream");
 			byte[] fromServer = new byte[1];
@@ -150,8 +151,9 @@ namespace LORDELIX.Internet {
 			return responsefromserver;
 		}
 
+		/// <summary>Posts buffer as form content and puts the server's reply into buffer.</summary>
 		public static bool PostContent(ref string buffer, string url = null) {
-			url = CheckUrl(url);
+			url = CheckUrl(url, false);
 			System.Net.WebRequest req = System.Net.WebRequest.Create(url);
 			ApplyTimeOut(ref req);
 			req.Method = "POST";
@@ -164,16 +166,19 @@ namespace LORDELIX.Internet {
 			System.Net.WebResponse resp = req.GetResponse();
 			Console.WriteLine(((System.Net.HttpWebResponse)resp).StatusDescription);
 			using (var sr = resp.GetResponseStream()) {
-				Console.WriteLine(new StreamReader(sr).ReadToEnd());
+				buffer = new StreamReader(sr).ReadToEnd();
 			}
 
 			resp.Close();
 			return true;
 		}
 
-		private static string CheckUrl(string url) {
+		/// <summary>Adds http:// to a URL without a scheme; with swap (a retry) it switches between http and https.</summary>
+		private static string CheckUrl(string url, bool swap = true) {
 			if (url.IndexOf("://") < 0) {
 				url = "http://" + url;
+			} else if (!swap) {
+				return url;
 			} else if (url.IndexOf("https://") >= 0) {
 				url = url.Replace("ps://", "p://");
 			} else {
@@ -240,7 +245,7 @@ namespace LORDELIX.Internet {
 			FtpWebRequest delRequest = (FtpWebRequest)WebRequest.Create(destinationFile);
 			delRequest.Method = WebRequestMethods.Ftp.DeleteFile;
 			delRequest.Credentials = new NetworkCredential(m_username, m_password);
-			try { delRequest.GetResponse(); } catch { }
+			try { delRequest.GetResponse().Close(); } catch { }
 
 			FtpWebRequest ftpRequest = (FtpWebRequest)WebRequest.Create(destinationFile);
 			ftpRequest.Method = WebRequestMethods.Ftp.UploadFile;
@@ -280,7 +285,7 @@ namespace LORDELIX.Internet {
 				FtpWebRequest ftpRequest = (FtpWebRequest)WebRequest.Create(url);
 				ftpRequest.Method = WebRequestMethods.Ftp.MakeDirectory;
 				ftpRequest.Credentials = new NetworkCredential(m_username, m_password);
-				ftpRequest.GetResponse();
+				ftpRequest.GetResponse().Close();
 				return true; // Success (dir was created)
 			} catch {
 			}
@@ -376,7 +381,7 @@ namespace LORDELIX.Internet {
 			string outvalue = m_baseurl;
 			string ftpproto = "ftp://";
 
-			if (outvalue.Length >= ftpproto.Length && outvalue.Substring(0, ftpproto.Length) != ftpproto) {
+			if (!outvalue.StartsWith(ftpproto)) {
 				outvalue = ftpproto + outvalue;
 			}
 
