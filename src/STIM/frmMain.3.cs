@@ -646,6 +646,8 @@ namespace STIM
                         CArgs args = new CArgs(langs, ";");
                         string lang = args.GetNext();
                         int i = 0, index = 0;
+                        // A reload (Shift for the patch setup) lists the languages anew.
+                        cmbLang.Items.Clear();
                         while (lang != null)
                         {
                             cmbLang.Items.Add(lang);
@@ -702,13 +704,13 @@ namespace STIM
              				switch (m_betatype)
      				   		{
               					case BetaType.Both:
-              						if (productid != "st5beta" && productid != "sea5lctoolsmklebe") skip = true;
+              						if (productid != "st4beta" && productid != "st5beta" && productid != "sea5lctoolsmklebe") skip = true;
               						break;
               					case BetaType.MT5Only:
               						if (productid != "st5beta" && productid != "sea5lctoolsmklebe") skip = true;
               						break;
               					case BetaType.MT4Only:
-              						if (productid != "st5beta") skip = true;
+              						if (productid != "st4beta") skip = true;
               						break;
               				}
               				if (skip)

@@ -121,7 +121,7 @@ namespace STIM
                                     {
                                         Directory.CreateDirectory(Commons.SafePath(targetfolder, "_Common_Test"));
                                         Directory.CreateDirectory(Commons.SafePath(mqlfolder, "include"));
-                                        File.Create(Commons.SafePath(mqlfolder + "include/object.mqh"));
+                                        File.Create(Commons.SafePath(mqlfolder, "include/object.mqh")).Close();
                                     }
                                 }
                                 catch { }

@@ -101,7 +101,7 @@ namespace STIM
                     // comes first. For "Fast scalper\nDetails..." it shows "Fast scalper ...". For
                     // 80 characters with no newline it shows the first 35 plus " ...". A newline
                     // at index 0 does not count as a cut point.
-                    if (s < 0 || s > 35) s = 35;
+                    if (s <= 0 || s > 35) s = 35;
                     lblPDescription.Text = m_app_description.Substring(0, s) + " ...";
                     m_app_description = Commons.InsertBreaks(m_app_description, 50);
                 }

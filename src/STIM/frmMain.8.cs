@@ -922,6 +922,7 @@ namespace STIM
                                 DeleteFile(localf);
                                 AddProtocol(src_filename + " - " + GetXML_Setup("Resource", "deleted"));
                             }
+                            cancelflag += res;
                         }
                         element = Product.GetNextElement();
                     }
@@ -963,9 +964,12 @@ namespace STIM
                     return true;
                 }
 
-                //overwrite or create new
-                if (!DHCommon.Commons.HTTPDownload(m_url + "_MivaDor_Installation_Manager/STIM.exe", localf))
+                //overwrite or create new, over https and checked as STIMUpdate.InstallStimCopy does it
+                string updateError;
+                if (!LORDELIX.AppUpdate.AppUpdater.DownloadHttps(m_url + "_MivaDor_Installation_Manager/STIM.exe", localf, 600000, out updateError)
+                    || !new LORDELIX.AppUpdate.AppUpdater(null).VerifyExecutable(localf, false, false, out updateError))
                 {
+                    DeleteFile(localf);
                     if (msgdialog) MessageBox.Show("Installation manager could not be updated! Please run the application from the website.");
                     AddProtocol(GetXML_Setup("Resource", "Error") + " (" + m_setupname + " could not be installed)");
                     return false;

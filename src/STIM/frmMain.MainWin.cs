@@ -482,7 +482,7 @@ namespace STIM
                         {
                             System.IO.File.Delete(path);
                         }
-                        System.IO.Directory.Delete(file.Target);
+                        System.IO.Directory.Delete(file.Target, true);
                     }
                     return;
                 }

@@ -627,7 +627,7 @@ namespace STIM
 					// when that stored installation belongs to the same family. Otherwise the
 					// record's channel is passed as the edition hint.
 					if (string.IsNullOrEmpty(selected) && product.Setup.Editions.Count > 0 && InstallationRecords.Family(dataPath, platform) == m_updatefamily) selected = InstallationRecords.Edition(dataPath, platform);
-					edition = SelectUpdateEdition(product.Setup, selected ?? record.Channel);
+					edition = SelectUpdateEdition(product.Setup, string.IsNullOrEmpty(selected) ? record.Channel : selected);
 					allFiles = ResolveUpdateFiles(product, platform, dataPath, product.Setup.BuildInstallation(edition));
 					}
 				catch (Exception) { warnings.Add(new UpdateNotice("SetupUnavailable", product.Name + " — " + dataPath)); continue; }

@@ -34,12 +34,14 @@ namespace STSPHP
         {
             get { return m_sts_vendor; }
             // Changing a credential sets the login state back to not tried and drops the vendor
-            // index, so the next Login verifies again.
+            // index and the selected product's folder, so the next Login verifies again and the
+            // next SelectProduct selects anew.
             set
             {
                 m_sts_vendor = value;
                 m_loginstatus = 0;
                 m_sts_vendorindex = -1;
+                m_sts_productdirectory = null;
             }
         }
 
@@ -51,6 +53,7 @@ namespace STSPHP
                 m_sts_vendorconfig = value;
                 m_loginstatus = 0;
                 m_sts_vendorindex = -1;
+                m_sts_productdirectory = null;
             }
         }
 
@@ -62,6 +65,7 @@ namespace STSPHP
                 m_sts_pass = value;
                 m_loginstatus = 0;
                 m_sts_vendorindex = -1;
+                m_sts_productdirectory = null;
             }
         }
 
@@ -451,7 +455,7 @@ namespace STSPHP
 
         /// <summary>
         /// Vars are cached by vendor index, platform and product version, and the same triple skips
-        /// the reload. On failure the cache key stays as it was.
+        /// the reload. A failed load has cleared the vars, so it drops the cache key.
         /// </summary>
         public bool LoadVendorVars(string platform)
         {
@@ -474,6 +478,7 @@ namespace STSPHP
                 out vendor_var_value,
                 m_sts_productversion))
             {
+                var_vendor = -1;
                 return false;
             }
 
@@ -494,12 +499,17 @@ namespace STSPHP
                 return false;
             }
 
-            return STIMSystem.GetVendorVars(
+            if (!STIMSystem.GetVendorVars(
                 m_sts_vendorindex,
                 var_platform,
                 out vendor_var_id,
                 out vendor_var_value,
-                m_sts_productversion);
+                m_sts_productversion))
+            {
+                var_vendor = -1;
+                return false;
+            }
+            return true;
         }
 
         public string GetVendorVar(string varname)

@@ -178,8 +178,10 @@ namespace VelraLio
             }
 
             //check if expression already added, if added, remove and re-add together with settings
-            int p = buffer.IndexOf(this.Separator + expression);
-            bool found = p >= 0 || buffer.IndexOf(expression) == 0;
+            // The key is compared as GetExpression compares it.
+            StringComparison so = this.CaseSenstive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
+            int p = buffer.IndexOf(this.Separator + expression, so);
+            bool found = p >= 0 || buffer.IndexOf(expression, so) == 0;
             if (!found && removeexp == false)
             {
                 buffer = buffer + expression + args;

@@ -53,6 +53,9 @@ namespace STIM.Tests
             Assert.True(connect.LoadVendorVars("MT5"));
             Assert.Equal("terminal64.exe", connect.GetVendorVar("terminal"));
             Assert.Equal("MQL5/terminal64.exe %x%", connect.ApplyVendorVars("%mql%/%terminal% %x%"));
+            Assert.False(connect.LoadVendorVars("MT9"));
+            Assert.True(connect.LoadVendorVars("MT5"));
+            Assert.Equal("terminal64.exe", connect.GetVendorVar("terminal"));
             Assert.True(STIMSystem.GetVendorVars(St, "MT5", out var ids, out var values, "x26"));
             Assert.Equal("terminal;mql", ids.ToString(";"));
             Assert.Equal("terminal64.exe;MQL5", values.ToString(";"));
@@ -72,6 +75,13 @@ namespace STIM.Tests
             Assert.Equal("Invalid product version", connect.LastError);
             Assert.True(connect.SelectProduct("x26_stcommon"));
             Assert.Equal("x26", connect.ProductVersion);
+            // Another vendor's login selects the product anew: mv has no stcommon.
+            connect.VendorId = "mv";
+            connect.VendorPass = "mv-secret";
+            Assert.False(connect.SelectProduct());
+            Assert.Equal("Invalid product", connect.LastError);
+            connect.VendorId = "st";
+            connect.VendorPass = "st-secret";
             connect.ProductSetupFile = "missing.xml";
             Assert.False(connect.SelectProduct());
             Assert.Equal("Setup data not found by 'missing.xml'", connect.LastError);

@@ -26,6 +26,10 @@ namespace STIM.Tests
             Assert.Null(e.Get("name"));
             e.CaseSensitive = false;
             Assert.Equal("A", e.Get("name"));
+            var ignoreCase = new CStringService { CaseSenstive = false };
+            string keys = "Key=1;";
+            Assert.True(ignoreCase.SetExpression(ref keys, "key", "2"));
+            Assert.Equal("key=2;", keys);
             string buffer = "n=3;d=2.5";
             var service = new CStringService();
             Assert.Equal(3, service.GetExpressionInt(ref buffer, "n"));

@@ -158,7 +158,7 @@ namespace STIM.Tests
         }
 
         [Fact]
-        public void BetaEntryAsksForTheBetaPasscode()
+        public void BetaAndPatchLoadTheirProducts()
         {
             using (var form = Start("app_edition=Beta"))
             {
@@ -172,7 +172,28 @@ namespace STIM.Tests
                 Forward(form);
                 Assert.Equal(2, Page(form));
                 Assert.Equal(new[] { "Sample Panel 5 Beta" }, Find<TreeView>(form, "tvProducts").Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+
+                // Shift loads the patch setup again: the languages are listed once.
+                typeof(frmMain).GetMethod("ReadSetupInfo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(form, new object[] { InstallType.Patch });
+                Assert.Equal(new[] { "EN", "DE" }, Find<ComboBox>(form, "cmbLang").Items.Cast<string>());
             }
+
+            // A beta setup with BetaOnly="4" keeps the MT4 beta product.
+            string config = Stubs.FileArea("stim", "config.xml"), served = File.ReadAllText(config);
+            try
+            {
+                using (var form = Start("app_edition=Beta"))
+                {
+                    Find<ComboBox>(form, "cmbHost").SelectedIndex = 0;
+                    File.WriteAllText(config, served.Replace("BetaOnly=\"\"", "BetaOnly=\"4\""));
+                    Forward(form);
+                    Find<CheckBox>(form, "mlicense_accept").Checked = true;
+                    Find<TextBox>(form, "tbCode").Text = "beta26";
+                    Forward(form);
+                    Assert.Equal(new[] { "Sample Panel 4 Beta" }, Find<TreeView>(form, "tvProducts").Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+                }
+            }
+            finally { File.WriteAllText(config, served); }
         }
 
         [Fact]
