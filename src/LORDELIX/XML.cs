@@ -90,7 +90,8 @@ namespace LORDELIX
                 {
                     spaceIndex = closingBracketIndex;
                 }
-                name = elementlist.Substring(start + 1, spaceIndex - start - 1);
+                // A self-closing element without attributes ("<a/>") has the name "a" and no content.
+                name = elementlist.Substring(start + 1, spaceIndex - start - 1).TrimEnd('/');
                 int end = elementlist.IndexOf("</" + name + ">");
                 int extra = name.Length + 2;
                 if (end < 0)
@@ -99,7 +100,7 @@ namespace LORDELIX
                     extra = 1;
                 }
 
-                string content = elementlist.Substring(spaceIndex + 1, end - spaceIndex - 1);
+                string content = end < spaceIndex ? "" : elementlist.Substring(spaceIndex + 1, end - spaceIndex - 1);
                 // Skips past the end marker: name length + 3 characters for "</name>", or 2 for
                 // "/>".
                 elementlist = elementlist.Substring(end + 1 + extra);
@@ -113,7 +114,7 @@ namespace LORDELIX
 
         public CXMLElement GetElementByName(string node, string name, string delimiter = ";")
         {
-            string content = GetElementContent(node + name + delimiter, ";");
+            string content = GetElementContent(node + name + delimiter, delimiter);
             return new CXMLElement(name, content);
         }
 
@@ -145,6 +146,8 @@ namespace LORDELIX
 
                 int tagstart = m_content.IndexOf("<", xmlheader + 2);//' start of first tag
                 int tagend = m_content.IndexOf(">", tagstart + 1);//' end of first tag
+                int tagspace = m_content.IndexOf(" ", tagstart + 1);//' or of its name, when it has attributes
+                if (tagspace >= 0 && tagspace < tagend) tagend = tagspace;
                 nodename = m_content.Substring(tagstart + 1, tagend - tagstart - 1);
             }
 
@@ -157,7 +160,7 @@ namespace LORDELIX
                 int next = m_content.IndexOf("<" + nodename + ">", start);
                 if (next < 0)
                 {
-                    next = m_content.IndexOf("<" + nodename + " "); // tag name with attributes
+                    next = m_content.IndexOf("<" + nodename + " ", start); // tag name with attributes
                 }
 
                 if (next < 0 || next > end) return null;//' Node name could not be matched

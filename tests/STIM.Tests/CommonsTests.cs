@@ -15,6 +15,8 @@ namespace STIM.Tests
             Assert.Equal("setup", Commons.GetFileName("http://a.example/x/setup.xml", Commons.FileName.Basename));
             Assert.Equal("xml", Commons.GetFileName("http://a.example/x/setup.xml", Commons.FileName.Suffix));
             Assert.Equal("a\\b\\c", Commons.SafePath("a/b", "c"));
+            Assert.Equal("\\\\server\\share", Commons.SafePath("//server/share"));
+            Assert.Null(Commons.GetFileName("http://a.example/b/", Commons.FileName.Basename));
             Assert.Equal("a/", Commons.AddEndSlash("a"));
             Assert.Equal("a", Commons.RemoveEndSlash("a/"));
             Assert.True(Commons.IsEmpty(""));
@@ -33,6 +35,11 @@ namespace STIM.Tests
             Assert.Equal(2, Commons.GetDirectoryFiles(dir).Length);
             Assert.Single(Commons.GetDirectoryFiles(dir, ".ex4"));
             Assert.Null(Commons.GetDirectoryFiles(Path.Combine(dir, "none")));
+
+            // A terminal's data path names its installation folder in hex.
+            File.WriteAllText(Path.Combine(dir, "terminal64.exe"), "");
+            string hex = string.Concat(System.Linq.Enumerable.Select(dir, c => ((int)c).ToString("X2")));
+            Assert.Equal(Commons.SafePath(dir), Commons.GetExePathByDataPath("terminal64.exe", "/data/" + hex + "/D1"));
         }
     }
 }

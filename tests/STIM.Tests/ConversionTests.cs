@@ -16,6 +16,12 @@ namespace STIM.Tests
             Assert.True(TryConvert.ToBool("1"));
             Assert.Equal(7, TryConvert.ChangeType<int>("7", 0));
             Assert.Equal(3, TryConvert.ChangeType<int>("no", 3));
+            Assert.Equal(2.5, TryConvert.ChangeType<double>(2.5));
+            Assert.Equal(4.5, TryConvert.ChangeType<double>("no", 4.5));
+            Assert.False(TryConvert.ChangeType<double>("no", out double d, 4.5));
+            Assert.Equal(4.5, d);
+            Assert.Equal(7, TryConvert.ChangeType<int?>("7"));
+            Assert.Null(TryConvert.ChangeType<int?>("no"));
             Assert.True(TryConvert.IsNumericFloat("-1.5"));
             Assert.False(TryConvert.IsNumericUInt("-1"));
         }
@@ -44,10 +50,10 @@ namespace STIM.Tests
             Assert.Equal("1.25", Normalize.DoubleToString(1.26, 0.05));
             var price = new Price { TickSize = 0.25m, Value = 1.3m };
             Assert.Equal(1.25m, price.Value);
-            Assert.Equal("1.25", price.ToString());
+            Assert.Equal("1.25", $"{price}");
             var p = new PriceDouble { Digits = 2, Value = 1.006 };
             Assert.Equal(1.01, p.Value);
-            Assert.Equal("1.01", p.ToString());
+            Assert.Equal("1.01", "" + p);
             Assert.Equal("1.235", new Price { Digits = 3, Value = 1.23456m }.ToString());
         }
     }

@@ -29,6 +29,7 @@ namespace STIM.Tests
             Assert.Equal("x", e.AtrributeValue("url", "x"));
             Assert.False(e.Attribute("url").Bool());
             Assert.Null(new CXML("<products></products>").GetFirstElement("*"));
+            Assert.Equal("b", new CXML("<?xml version=\"1.0\"?><root version=\"2\"><files><file id=\"b\"/></files></root>").GetFirstElement("*;files").Attribute("id").Value());
         }
 
         [Fact]
@@ -41,6 +42,10 @@ namespace STIM.Tests
             Assert.Equal("x.ex4", a.Value());
             Assert.Equal("copy", file.GetNextAtrribute().Value());
             Assert.Null(file.GetNextAtrribute());
+            var nested = new CXML("<?xml version=\"1.0\"?><root><item id=\"out\"/><list><item id=\"in\"></item></list><files><br/><text x=\"1\"/></files></root>");
+            Assert.Equal("in", nested.GetElementByName("root;list;", "item").Attribute("id").Value());
+            Assert.Equal("br", nested.GetFirstElement("root;files").Name());
+            Assert.Equal("1", nested.GetNextElement().Attribute("x").Value());
             file.Assign("folder", "path=\"x\"");
             Assert.Equal("folder", file.Name());
         }

@@ -534,7 +534,7 @@ namespace LORDELIX.Common
          }
 
          // from here isolate basename and suffix
-         bool containsfilename = (filename.IndexOf(".") >= 0);
+         bool containsfilename = (filename != null && filename.IndexOf(".") >= 0);
          string basename = filename;
          string suffix = null;
          if (containsfilename)
@@ -698,8 +698,10 @@ namespace LORDELIX.Common
          string err = isurl ? "\\" : "/";
          string errerr = cor + cor;
 
-         // clean up string - make sure '\' = only substrate separator
+         // clean up string - make sure '\' = only substrate separator; a local path's leading
+         // double separator (a network share) stays
          path_or_url = path_or_url.Replace(err, cor);
+         string share = !isurl && path_or_url.StartsWith(errerr) ? cor : "";
          path_or_url = path_or_url.Replace(errerr, cor);
          path_or_url = path_or_url.Replace(errerr, cor);
          path_or_url = path_or_url.Replace(errerr, cor);
@@ -709,7 +711,7 @@ namespace LORDELIX.Common
          {
             path_or_url = path_or_url.Substring(0, path_or_url.Length - 1);
          }
-         return path_or_url.Trim();
+         return share + path_or_url.Trim();
       }
 
       public static string[] GetDirectoryFiles(string path, string filter = null)
@@ -815,15 +817,17 @@ namespace LORDELIX.Common
 
          try
          {
-            Process p = Process.Start(proc);
-            Application.DoEvents();
-
-            if (!wait)
+            using (Process p = Process.Start(proc))
             {
-               return 0;
+               Application.DoEvents();
+
+               if (!wait)
+               {
+                  return 0;
+               }
+               p.WaitForExit();
+               return p.ExitCode;
             }
-            p.WaitForExit();
-            return p.ExitCode;
          }
          catch
          {
@@ -863,8 +867,7 @@ namespace LORDELIX.Common
             }
             System.Threading.Thread.Sleep(10);
          }
-         timeout.Stop();
-         timeout.Start();
+         timeout.Restart();
 
          while (true)
          {
@@ -913,7 +916,7 @@ namespace LORDELIX.Common
             if(path != null)
             {
                path = SafePath(path);
-               if(File.Exists(path + exefilename))
+               if(File.Exists(SafePath(path, exefilename)))
                {
                   // path exists contains exefile
                   return path;
@@ -1038,6 +1041,7 @@ namespace LORDELIX.Common
             }
             g.Dispose();
          }
+         originalImage.Dispose();
 
         return roundedBitmap;
       }

@@ -134,7 +134,7 @@ namespace LORDELIX.Conversion {
 		}
 
 		/// <summary>String representation of the normalized value.</summary>
-		public new string ToString() {
+		public override string ToString() {
 			return Normalize.Decimal(m_value, m_digits, m_ticksize).ToString(m_format);
 		}
 	}
@@ -178,7 +178,7 @@ namespace LORDELIX.Conversion {
 		}
 
 		/// <summary>String representation of the normalized value.</summary>
-		public new string ToString() {
+		public override string ToString() {
 			return Normalize.Double(m_value, m_digits, m_ticksize).ToString(m_format);
 		}
 	}

@@ -30,12 +30,12 @@ namespace LORDELIX.Conversion
         {
             try
             {
-                // Additional check for doubles
-                if (typeof(T) == typeof(double)) return (T)(object)ToDouble((string)value, 0);
+                // Additional check for doubles given as text; a number converts below
+                if (typeof(T) == typeof(double) && value is string) return (T)(object)ToDouble((string)value, (double)(object)defaultValue);
                 // Additional check for floats
-                if (typeof(T) == typeof(float)) return (T)(object)ToFloat((string)value, 0);
+                if (typeof(T) == typeof(float) && value is string) return (T)(object)ToFloat((string)value, (float)(object)defaultValue);
                 // Additional check for decimals
-                if (typeof(T) == typeof(decimal)) return (T)(object)ToDecimal((string)value, 0);
+                if (typeof(T) == typeof(decimal) && value is string) return (T)(object)ToDecimal((string)value, (decimal)(object)defaultValue);
                 // Additional check for IntPtrs
                 if (typeof(T) == typeof(IntPtr)) return (T)(object)ToIntPtr((string)value);
                 // Additional check for bools
@@ -47,12 +47,14 @@ namespace LORDELIX.Conversion
                 // enum throws and falls back to defaultValue.
                 if (typeof(T) == typeof(int) && value.GetType().IsEnum) return (T)(object)((int)value);
 
-                if (InvariantCultureByDefault) return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
-                else return (T)Convert.ChangeType(value, typeof(T));
+                // A nullable target converts to its underlying type.
+                Type target = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+                if (InvariantCultureByDefault) return (T)Convert.ChangeType(value, target, CultureInfo.InvariantCulture);
+                else return (T)Convert.ChangeType(value, target);
             }
             catch
             {
-                return (T)Convert.ChangeType((object)defaultValue, typeof(T));
+                return defaultValue;
             }
         }
         public static bool ChangeType<T>(object value, out T valueout, T defaultValue = default(T))
@@ -63,11 +65,13 @@ namespace LORDELIX.Conversion
             }
             try
             {
-                if (typeof(T) == typeof(double)) valueout = (T)(object)ToDouble((string)value, 0);
+                // Text that no number can be read from fails, as it does for the other types.
+                if ((typeof(T) == typeof(double) || typeof(T) == typeof(float) || typeof(T) == typeof(decimal)) && value is string && double.IsNaN(ToDouble((string)value, double.NaN))) throw new FormatException();
+                if (typeof(T) == typeof(double) && value is string) valueout = (T)(object)ToDouble((string)value, 0);
                 else
-                if (typeof(T) == typeof(float)) valueout = (T)(object)ToFloat((string)value, 0);
+                if (typeof(T) == typeof(float) && value is string) valueout = (T)(object)ToFloat((string)value, 0);
                 else
-                if (typeof(T) == typeof(decimal)) valueout = (T)(object)ToDecimal((string)value, 0);
+                if (typeof(T) == typeof(decimal) && value is string) valueout = (T)(object)ToDecimal((string)value, 0);
                 else
                 if (typeof(T).IsEnum)
                 {
@@ -386,8 +390,8 @@ namespace LORDELIX.Conversion
             {
                 // Subtraction ignores DateTimeKind, so a local time is counted as if it were UTC.
                 // The cast truncates fractional seconds; 1970-01-02 00:00 gives 86400.
-                unix_elapsed = value - unix_epoch_time;
-                return (long)unix_elapsed.TotalSeconds;
+                TimeSpan elapsed = value - unix_epoch_time;
+                return (long)elapsed.TotalSeconds;
             }
             catch
             {

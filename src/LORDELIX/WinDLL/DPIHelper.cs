@@ -91,8 +91,7 @@ namespace LORDELIX.WinDLL
                 // Windows 10 1703+ - Per Monitor V2
                 _setProcessDpiAwarenessContext(DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE_V2);
             }
-            else if (Environment.OSVersion.Version.Major >= 6 &&
-                     Environment.OSVersion.Version.Minor >= 3)
+            else if (Environment.OSVersion.Version >= new Version(6, 3))
             {
                 // Windows 8.1+ - Per Monitor
                 SetProcessDpiAwareness(PROCESS_DPI_AWARENESS.PROCESS_PER_MONITOR_DPI_AWARE);
@@ -115,8 +114,7 @@ namespace LORDELIX.WinDLL
             {
                 _setProcessDpiAwarenessContext(DPI_AWARENESS_CONTEXT_UNAWARE);
             }
-            else if (Environment.OSVersion.Version.Major >= 6 &&
-                     Environment.OSVersion.Version.Minor >= 3)
+            else if (Environment.OSVersion.Version >= new Version(6, 3))
             {
                 SetProcessDpiAwareness(PROCESS_DPI_AWARENESS.PROCESS_DPI_UNAWARE);
             }

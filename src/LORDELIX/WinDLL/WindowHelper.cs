@@ -66,8 +66,7 @@ namespace LORDELIX.WinDLL
                 return false;
 
             var ex = GetWindowLong(hWnd, GWL_EXSTYLE);
-            if ((ex & WS_EX_MDICHILD) == 0 &&
-                (ex & GWL_STYLE) == 0) // nonclient style as additional check
+            if ((ex & WS_EX_MDICHILD) == 0)
                 return false;
 
             var style = GetWindowLong(hWnd, GWL_STYLE);
@@ -91,7 +90,8 @@ namespace LORDELIX.WinDLL
             if (childHandle == IntPtr.Zero)
                 return false;
 
-            var parent = GetAncestor(childHandle, GA_ROOT);
+            // The MDI client, the child's parent, answers WM_MDIGETACTIVE.
+            var parent = GetParent(childHandle);
             if (parent == IntPtr.Zero)
                 return false;
 
