@@ -20,6 +20,27 @@ namespace STIM.Tests
             Assert.Equal("a;b", args.Get("path"));
             Assert.Equal("12", args.Extract("account"));
             Assert.False(args.IsDefined("account"));
+
+            var commandLine = new CNamedArgs();
+            commandLine.AssignFromCommandLine("|");
+            commandLine.AppendByCopy("k=1|");
+            Assert.Equal("1", commandLine.Get("k"));
+        }
+
+        [Fact]
+        public void ServiceReadsQuotedAndEmptyValues()
+        {
+            var service = new CStringService();
+            string buffer = "k=\"a\\\"b\";x=1";
+            Assert.Equal("a\\\"b", service.GetExpression(ref buffer, "k"));
+            buffer = "a=1;k=\"x;y\";b=2";
+            Assert.Equal("x;y", service.ExtractExpression(ref buffer, "k"));
+            Assert.Equal("a=1;b=2", buffer);
+            buffer = "b=2;a=;c=3";
+            Assert.Equal("", service.ExtractExpression(ref buffer, "a"));
+            Assert.Equal("b=2;c=3", buffer);
+            buffer = "d=x";
+            Assert.Equal(9.5, service.GetExpressionDouble(ref buffer, "d", 9.5));
         }
 
         [Fact]
@@ -56,6 +77,8 @@ namespace STIM.Tests
             v.Increase("a");
             Assert.Equal(2, v.GetInt("a"));
             Assert.True(v.IsChanged());
+            v.Set("p", "a;b");
+            Assert.Equal("a;b", v.Get<string>("p"));
         }
 
         [Fact]
@@ -68,8 +91,20 @@ namespace STIM.Tests
             Assert.True(list.IsDefined("two"));
             var args = new CNamedArgs(list, "one");
             Assert.Equal("3", args.Get("a"));
+            Assert.Equal("3", new CNamedArgs(list).Get("a"));
+            var copy = new CNamedArgsList();
+            copy.Assign(list);
+            Assert.Equal("3", new CNamedArgs(copy, "one").Get("a"));
             Assert.True(list.Delete("two"));
             Assert.False(list.IsDefined("two"));
+
+            // An id that ends a longer id is not that block.
+            var ids = new CNamedArgsList("xa<1>a<2>");
+            Assert.Equal("2", ids.Get("a"));
+            ids.Set("a", "3");
+            Assert.Equal("xa<1>a<3>", ids._Buffer);
+            Assert.True(ids.Delete("a"));
+            Assert.Equal("xa<1>", ids._Buffer);
         }
 
         [Fact]
@@ -82,6 +117,22 @@ namespace STIM.Tests
             Assert.Equal(2, args.IndexOf("c"));
             Assert.True(args.Delete("b"));
             Assert.Equal(new[] { "a", "c" }, System.Linq.Enumerable.ToArray(args));
+            args.GetNext();
+            args.Clear();
+            Assert.Null(args.GetNext());
+
+            var values = new CArgs("abc;x;bc");
+            Assert.False(new CArgs("abc;x").IsDefined("bc"));
+            Assert.True(values.Delete("bc"));
+            Assert.Equal("abc;x", values._Buffer);
+            var reversed = new CArgs("a::b::c", "::");
+            reversed.Reverse();
+            Assert.Equal("c::b::a", reversed._Buffer);
+            var safe = new CArgs { SafeMode = true };
+            safe._AddByCopy("a;b");
+            safe._AddByCopy("c");
+            Assert.Equal(2, safe.Explode(out string[] parts));
+            Assert.Equal("a;b", parts[0]);
         }
 
         [Fact]
@@ -90,6 +141,7 @@ namespace STIM.Tests
             var args = StringArgs.FromFileContent("\uFEFFftp_url=host\r\nftp_user=u\r\nport=21\r\n");
             Assert.Equal("host", args.Get<string>("ftp_url"));
             Assert.Equal(21, args.Get<int>("port"));
+            Assert.Equal(21, args.Get<int?>("port"));
             Assert.Equal("u", args.Extract("ftp_user"));
             Assert.False(args.IsDefined("ftp_user"));
         }
@@ -102,6 +154,9 @@ namespace STIM.Tests
             Assert.Equal(3, a.Lenght);
             Assert.Equal("x", a[1]);
             Assert.Null(a[3]);
+            var copy = new _CArrayFromString();
+            Assert.True(copy._AssignData(new _CArrayFromString()));
+            Assert.Equal(0, copy.Lenght);
         }
     }
 }

@@ -171,12 +171,13 @@ namespace LORDELIX.NamedArgs
         // devide buffer to some string and return array of strings
         public int Explode(out string[] array)
         {
-            // If safe-mode:
+            // If safe-mode: split first, then restore each value, so a stored separator stays inside
+            // its value
             if (SafeMode)
             {
-                string b = _Buffer;
-                OnApplySafeMode_Get(ref b);
-                array = b.Split(new string[] { _Separator }, System.StringSplitOptions.None);
+                array = _Buffer.Split(new string[] { _Separator }, System.StringSplitOptions.None);
+                for (int i = 0; i < array.Length; i++)
+                    OnApplySafeMode_Get(ref array[i]);
             }
             else
                 array = _Buffer.Split(new string[] { _Separator }, System.StringSplitOptions.None);
@@ -394,7 +395,7 @@ namespace LORDELIX.NamedArgs
             // prepends them without escaping again.
             _CArgsBase n = new _CArgsBase()
             {
-                _Separator = _Separator,
+                Separator = _Separator,
                 _Buffer = _Buffer
             };
             _Buffer = null;
@@ -478,10 +479,10 @@ namespace LORDELIX.NamedArgs
         { _Init(obj._Buffer, obj._Separator); }
 
         /// <summary>
-        /// Sets empty, not null. Both give Count 0.
+        /// Sets empty, not null. Both give Count 0. The enumeration starts anew.
         /// </summary>
         public void Clear()
-        { _Buffer = string.Empty; }
+        { _Init(string.Empty); }
 
         public void Assign(CArgs obj)
         { _Init(obj._Buffer, obj._Separator); Id = obj.Id; }
@@ -587,12 +588,13 @@ namespace LORDELIX.NamedArgs
         // Finds if the Buffer contains 'value' or not
         public bool IsDefined(string value)
         {
-            // Only the first ordinal occurrence is tested. It must be followed by the separator or
-            // reach the buffer end exactly.
+            // Only the first ordinal occurrence that stands as a whole value is tested: it starts the
+            // buffer or follows the separator, and it is followed by the separator or reaches the
+            // buffer end exactly.
             if (string.IsNullOrEmpty(_Buffer))
                 return false;
 
-            int n = _Buffer.IndexOf(value, StringComparison.Ordinal);
+            int n = (_Separator + _Buffer + _Separator).IndexOf(_Separator + value + _Separator, StringComparison.Ordinal);
             if (n < 0)
                 return false;   // There is no such argument in argument list
 
@@ -612,10 +614,10 @@ namespace LORDELIX.NamedArgs
         // Delete the argument from the data buffer
         public bool Delete(string value)
         {
-            // Removes the first occurrence and its following separator: "a;b;c" minus "b" gives
-            // "a;c". For a last value the preceding separator goes instead: "a;b" minus "b" gives
-            // "a". A null buffer throws.
-            int n = _Buffer.IndexOf(value, StringComparison.Ordinal);
+            // Removes the first occurrence that stands as a whole value and its following separator:
+            // "a;b;c" minus "b" gives "a;c". For a last value the preceding separator goes instead:
+            // "a;b" minus "b" gives "a". A null buffer throws.
+            int n = (_Separator + _Buffer + _Separator).IndexOf(_Separator + value + _Separator, StringComparison.Ordinal);
             if (n < 0)
                 return false;   // There is no such argument in argument list
 

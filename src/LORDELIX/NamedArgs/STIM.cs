@@ -87,12 +87,13 @@ namespace LORDELIX.NamedArgs
                 // Look for the closing quote, stepping past quotes preceded by a backslash.
                 // Example: for k="a;b";x=1, p becomes 1, pend stops on the quote at 6 and ends as
                 // 5, and pvalue is 3, so the value is a;b without the quotes.
+                int search = p + varlen + 1;
                 for (; ; )
                 {
-                    pend = buffer.IndexOf(_hyphen, p + varlen + 1);
+                    pend = buffer.IndexOf(_hyphen, search);
                     if ((pend < 0) || ((pend - p) > 1 && buffer.Substring(pend - 1, 1) != @"\")) break;
 
-                    p = pend;
+                    search = pend + 1;
                 }
 
             }
@@ -173,7 +174,7 @@ namespace LORDELIX.NamedArgs
         public double GetExpressionDouble(ref string buffer, string varName, double defaultValue)
         {
             var buf = GetExpression(ref buffer, varName);
-            if (buf != null) return LORDELIX.Conversion.TryConvert.ToDouble(buf, 0);
+            if (buf != null) return LORDELIX.Conversion.TryConvert.ToDouble(buf, defaultValue);
             return defaultValue;
 
         }
@@ -200,7 +201,8 @@ namespace LORDELIX.NamedArgs
         /// <summary>
         /// Removes the entry and the separator before it, keeping the one after. Example:
         /// "a=1;b=2;c=3" without b gives "a=1;c=3". For the first entry p is moved to 1 so nothing
-        /// before it is cut, and "a=1;b=2" without a becomes ";b=2".
+        /// before it is cut, and "a=1;b=2" without a becomes ";b=2". An entry with an empty value
+        /// goes too, and a quoted one with its quotes.
         /// </summary>
         public string ExtractExpression(ref string buffer, string varName, string defaultValue = null)
         {
@@ -209,10 +211,11 @@ namespace LORDELIX.NamedArgs
             int pvalue;
             if (!GetExpPos(buffer, varName, out p, out pend, out pvalue)) return defaultValue;
             int len = pend - pvalue + 1;
-            if (len <= 0) return "";
-            string value = buffer.Substring(pvalue, len);
+            string value = len <= 0 ? "" : buffer.Substring(pvalue, len);
             if (ValidateChars)
                 ValidateGet(ref value);
+            // GetExpPos moved p and pend inside the quotes of a quoted value.
+            if (buffer.Substring(pvalue - 1, 1) == _hyphen) { p--; pend++; }
             if (p == 0) p = 1;
             if (pend >= buffer.Length)
             {
@@ -595,7 +598,8 @@ namespace LORDELIX.NamedArgs
             string[] ss = System.Environment.GetCommandLineArgs();
             int iMax = ss.Length;
 
-            _Separator = separator;
+            // The entries are joined and looked up with the same separator.
+            base.Separator = Separator = separator;
             _Buffer = "";
             try
             {
@@ -683,7 +687,7 @@ namespace LORDELIX.NamedArgs
             try
             {
                 string str = _Buffer.Substring(pvalue, pend - pvalue + 1);
-                if (m_validation)
+                if (SafeMode)
                     m_service.ValidateGet(ref str);
                 return LORDELIX.Conversion.TryConvert.ChangeType<T>(str, defaultValue);
             }
@@ -959,7 +963,7 @@ namespace LORDELIX.NamedArgs
         public void Assign(CNamedArgsList db)
         {
             _Buffer = db._Buffer;
-            this.Separators(db._BLeft, db._BRight, db._Separator);
+            this.Separators(db._BLeft, db._BRight, db._SepData);
         }
 
         public void AssignByVal(string buffer)
@@ -1003,12 +1007,14 @@ namespace LORDELIX.NamedArgs
         }
 
         /// <summary>
-        /// Erstes Element aus der Liste der Listen
+        /// Erstes Element aus der Liste der Listen: the id of the first block
         /// </summary>
         public string First()
         {
             Enum();
-            return _Get(-1);
+            string block_id;
+            EnumGetNext(out block_id);
+            return block_id;
         }
         /// <summary>
         /// Erstes Element aus der Liste der Listen
@@ -1223,7 +1229,7 @@ namespace LORDELIX.NamedArgs
             if (_Buffer == null) return null;
             int len1 = block_id.Length;
             if (len1 == 0) return null;
-            int p0 = _Buffer.IndexOf(block_id + _BLeft);
+            int p0 = (_BRight + _Buffer).IndexOf(_BRight + block_id + _BLeft);
             if (p0 < 0) return null;
             int p1 = _Buffer.IndexOf(_BRight, p0 + 1);
             if (p1 < 0) return null;
@@ -1240,7 +1246,7 @@ namespace LORDELIX.NamedArgs
             if (_Buffer == null) return null;
             int len1 = block_id.Length;
             if (len1 == 0) return null;
-            int p0 = _Buffer.IndexOf(block_id + _BLeft);
+            int p0 = (_BRight + _Buffer).IndexOf(_BRight + block_id + _BLeft);
             if (p0 < 0) return null;
             int p1 = _Buffer.IndexOf(_BRight, p0 + 1);
             if (p1 < 0) return null;
@@ -1260,7 +1266,7 @@ namespace LORDELIX.NamedArgs
                 int len1 = block_id.Length;
                 if (len1 > 0)
                 {
-                    int p0 = _Buffer.IndexOf(block_id + _BLeft);
+                    int p0 = (_BRight + _Buffer).IndexOf(_BRight + block_id + _BLeft);
                     if (p0 >= 0)
                     {
                         int p1 = _Buffer.IndexOf(_BRight, p0 + 1);
@@ -1396,7 +1402,7 @@ namespace LORDELIX.NamedArgs
         public bool Delete(string block_id)
         {
             if (_Buffer == null) return false;
-            int p0 = _Buffer.IndexOf(block_id + _BLeft);
+            int p0 = (_BRight + _Buffer).IndexOf(_BRight + block_id + _BLeft);
             if (p0 < 0) return false;
             int p1 = _Buffer.IndexOf(_BRight, p0 + 1);
             if (p1 < 0) return false;
@@ -1425,7 +1431,7 @@ namespace LORDELIX.NamedArgs
                 return true;
             }
             {
-                int p0 = _Buffer.IndexOf(block_id + _BLeft);
+                int p0 = (_BRight + _Buffer).IndexOf(_BRight + block_id + _BLeft);
                 if (p0 < 0)
                 {
                     _Buffer = _Buffer + block_id + _BLeft + data + _BRight;
@@ -1455,7 +1461,7 @@ namespace LORDELIX.NamedArgs
         public bool IsDefined(string block_id)
         {
             if (_Buffer == null) return false;
-            int p0 = _Buffer.IndexOf(block_id + _BLeft);
+            int p0 = (_BRight + _Buffer).IndexOf(_BRight + block_id + _BLeft);
             if (p0 < 0) return false;
             if (p0 == 0) return true;
             return

@@ -228,7 +228,8 @@ namespace LORDELIX.NamedArgs {
 			}
 
 			try {
-				return (T)System.Convert.ChangeType(value, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
+				// A nullable target converts to its underlying type.
+				return (T)System.Convert.ChangeType(value, System.Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T), System.Globalization.CultureInfo.InvariantCulture);
 			} catch(System.FormatException) {
 				return defaultValue;
 			} catch(System.InvalidCastException) {

@@ -79,7 +79,7 @@ namespace LORDELIX.NamedArgs
             {
                 Console.WriteLine(
                     "Error in _AssignData(array,from,cnt)\narray = " + array + "\nfrom =" +
-                    fromindex.ToString() + "\ncnt =" + cnt.ToString(), "API Error");
+                    fromindex.ToString() + "\ncnt =" + cnt.ToString() + "\nAPI Error");
                 cnt_elements = 0;
                 return false;
             }
@@ -91,6 +91,7 @@ namespace LORDELIX.NamedArgs
         /// </summary>
         public bool _AssignData(_CArrayFromString source)
         {
+            IsValidData = false;
             data = new string[source.Lenght];
             source._CopyDataTo(ref data);
             cnt_elements = data.Length;
@@ -188,11 +189,11 @@ namespace LORDELIX.NamedArgs
         }
 
         /// <summary>
-        /// dest must have room from dest_begin_index for all elements.
+        /// dest must have room from dest_begin_index for all elements. Without data nothing is copied.
         /// </summary>
         public void _CopyDataTo(ref string[] dest, int dest_begin_index = 0)
         {
-            data.CopyTo(dest, dest_begin_index);
+            data?.CopyTo(dest, dest_begin_index);
         }
 
     }
