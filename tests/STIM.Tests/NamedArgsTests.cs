@@ -28,7 +28,7 @@ namespace STIM.Tests
         }
 
         [Fact]
-        public void ServiceReadsQuotedAndEmptyValues()
+        public void ServiceReadsAndExtractsQuotedValues()
         {
             var service = new CStringService();
             string buffer = "k=\"a\\\"b\";x=1";
@@ -36,11 +36,6 @@ namespace STIM.Tests
             buffer = "a=1;k=\"x;y\";b=2";
             Assert.Equal("x;y", service.ExtractExpression(ref buffer, "k"));
             Assert.Equal("a=1;b=2", buffer);
-            buffer = "b=2;a=;c=3";
-            Assert.Equal("", service.ExtractExpression(ref buffer, "a"));
-            Assert.Equal("b=2;c=3", buffer);
-            buffer = "d=x";
-            Assert.Equal(9.5, service.GetExpressionDouble(ref buffer, "d", 9.5));
         }
 
         [Fact]

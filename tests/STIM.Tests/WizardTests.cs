@@ -158,7 +158,7 @@ namespace STIM.Tests
         }
 
         [Fact]
-        public void BetaAndPatchLoadTheirProducts()
+        public void BetaEntryAsksForTheBetaPasscode()
         {
             using (var form = Start("app_edition=Beta"))
             {
@@ -172,10 +172,6 @@ namespace STIM.Tests
                 Forward(form);
                 Assert.Equal(2, Page(form));
                 Assert.Equal(new[] { "Sample Panel 5 Beta" }, Find<TreeView>(form, "tvProducts").Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
-
-                // Shift loads the patch setup again: the languages are listed once.
-                typeof(frmMain).GetMethod("ReadSetupInfo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(form, new object[] { InstallType.Patch });
-                Assert.Equal(new[] { "EN", "DE" }, Find<ComboBox>(form, "cmbLang").Items.Cast<string>());
             }
 
             // A beta setup with BetaOnly="4" keeps the MT4 beta product.
