@@ -13,7 +13,6 @@ namespace LORDELIX.WinDLL
         private const int WS_EX_MDICHILD = 0x00000040;
         private const int GWL_STYLE = -16;
         private const int GWL_EXSTYLE = -20;
-        private const uint GA_ROOT = 2;
         private const int WM_MDIGETACTIVE = 0x229;
         private const int WS_MAXIMIZE = 0x1000000;
 
@@ -33,9 +32,6 @@ namespace LORDELIX.WinDLL
 
         [DllImport("user32.dll", SetLastError = true)]
         private static extern int GetWindowLong(IntPtr hWnd, int nIndex);
-
-        [DllImport("user32.dll")]
-        private static extern IntPtr GetAncestor(IntPtr hWnd, uint gaFlags);
 
         [DllImport("user32.dll")]
         private static extern IntPtr SendMessage(IntPtr hWnd, int msg,
