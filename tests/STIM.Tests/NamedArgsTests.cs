@@ -36,6 +36,9 @@ namespace STIM.Tests
             buffer = "a=1;k=\"x;y\";b=2";
             Assert.Equal("x;y", service.ExtractExpression(ref buffer, "k"));
             Assert.Equal("a=1;b=2", buffer);
+            buffer = "a=1;k=\"x;y\";b=2";
+            Assert.True(service.SetExpression(ref buffer, "k", null));
+            Assert.Equal("a=1;;b=2", buffer);
         }
 
         [Fact]

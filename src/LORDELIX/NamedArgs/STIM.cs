@@ -214,8 +214,7 @@ namespace LORDELIX.NamedArgs
             string value = len <= 0 ? "" : buffer.Substring(pvalue, len);
             if (ValidateChars)
                 ValidateGet(ref value);
-            // GetExpPos moved p and pend inside the quotes of a quoted value.
-            if (buffer.Substring(pvalue - 1, 1) == _hyphen) { p--; pend++; }
+            WholeEntry(buffer, pvalue, ref p, ref pend);
             if (p == 0) p = 1;
             if (pend >= buffer.Length)
             {
@@ -227,6 +226,14 @@ namespace LORDELIX.NamedArgs
             }
             return value;
 
+        }
+        /// <summary>
+        /// GetExpPos puts p and pend of a quoted value inside its quotes; this widens them to the
+        /// whole entry, quotes included.
+        /// </summary>
+        private void WholeEntry(string buffer, int pvalue, ref int p, ref int pend)
+        {
+            if (buffer.Substring(pvalue - 1, 1) == _hyphen) { p--; pend++; }
         }
         /// <summary>
         /// Splits at the first separator only, so args keeps any later ones; "k=a=b" gives "k" and
@@ -293,6 +300,7 @@ namespace LORDELIX.NamedArgs
             // so "a=1;b=2;c=3" becomes "a=1;;c=3". GetNext skips the empty item this leaves.
             if (delete)
             {
+                WholeEntry(buffer, pvalue, ref p, ref pend);
                 buffer = buffer.Substring(0, p) + buffer.Substring(pend + 1);
                 return true;
             }
