@@ -193,7 +193,7 @@ namespace LORDELIX
         /// <summary>
         /// A missing or empty attribute gives defaultvalue.
         /// </summary>
-        public string AtrributeValue(string attributename, string defaultvalue = null)
+        public string AttributeValue(string attributename, string defaultvalue = null)
         {
             CXMLAttribute att = Attribute(attributename);
             if (att == null) return defaultvalue;
@@ -244,13 +244,13 @@ namespace LORDELIX
         /// <summary>
         /// Walks name="value" pairs from left to right and returns null once no '=' remains.
         /// </summary>
-        public CXMLAttribute GetFirstAtrribute()
+        public CXMLAttribute GetFirstAttribute()
         {
             attrpart = m_content;
-            return GetNextAtrribute();
+            return GetNextAttribute();
         }
 
-        public CXMLAttribute GetNextAtrribute()
+        public CXMLAttribute GetNextAttribute()
         {
             try
             {

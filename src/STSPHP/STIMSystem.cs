@@ -217,7 +217,7 @@ namespace STSPHP {
                 string name = e.Attribute("name").Value() ?? "";
                 string source = url + (e.Attribute("source").Value() ?? "") + name;
                 StringBuilder file = new StringBuilder("<file");
-                for(CXMLAttribute a = e.GetFirstAtrribute(); a != null; a = e.GetNextAtrribute()) {
+                for(CXMLAttribute a = e.GetFirstAttribute(); a != null; a = e.GetNextAttribute()) {
                     if(a.Name() != "source") file.Append(" " + a.Name() + "=\"" + a.Value() + "\"");
                 }
                 file.Append(" source=\"" + source + "\"/>\n");

@@ -149,12 +149,12 @@ namespace STIM.Tests
         {
             var a = new _CArrayFromString("1|x|2.5");
             Assert.True(a.IsValidData);
-            Assert.Equal(3, a.Lenght);
+            Assert.Equal(3, a.Length);
             Assert.Equal("x", a[1]);
             Assert.Null(a[3]);
             var copy = new _CArrayFromString();
             Assert.True(copy._AssignData(new _CArrayFromString()));
-            Assert.Equal(0, copy.Lenght);
+            Assert.Equal(0, copy.Length);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace STIM.Tests
             Assert.Null(xml.GetFirstElement("products;files"));
             var e = xml.GetFirstElement("products");
             Assert.Null(e.Attribute("url").Value());
-            Assert.Equal("x", e.AtrributeValue("url", "x"));
+            Assert.Equal("x", e.AttributeValue("url", "x"));
             Assert.False(e.Attribute("url").Bool());
             Assert.Null(new CXML("<products></products>").GetFirstElement("*"));
             Assert.Equal("b", new CXML("<?xml version=\"1.0\"?><root version=\"2\"><files><file id=\"b\"/></files></root>").GetFirstElement("*;files").Attribute("id").Value());
@@ -37,11 +37,11 @@ namespace STIM.Tests
         {
             var xml = new CXML("<?xml version=\"1.0\"?><root><files><file name=\"x.ex4\" action=\"copy\"/></files></root>");
             var file = xml.GetFirstElement("root;files");
-            var a = file.GetFirstAtrribute();
+            var a = file.GetFirstAttribute();
             Assert.Equal("name", a.Name());
             Assert.Equal("x.ex4", a.Value());
-            Assert.Equal("copy", file.GetNextAtrribute().Value());
-            Assert.Null(file.GetNextAtrribute());
+            Assert.Equal("copy", file.GetNextAttribute().Value());
+            Assert.Null(file.GetNextAttribute());
             var nested = new CXML("<?xml version=\"1.0\"?><root><item id=\"out\"/><list><item id=\"in\"></item></list><files><br/><text x=\"1\"/></files></root>");
             Assert.Equal("in", nested.GetElementByName("root;list;", "item").Attribute("id").Value());
             Assert.Equal("br", nested.GetFirstElement("root;files").Name());

@@ -742,7 +742,7 @@ namespace LORDELIX.Common
          {
             string filename = GetFileName(files[i]);
 
-            bool included = true;
+            bool excluded = true;
 
             // scan for '+' or '-' filters
             args.EnumSetIndex(0);
@@ -753,8 +753,8 @@ namespace LORDELIX.Common
                filterstr = filterstr.ToLower(); // lowercase only
                if (filterstr.Length > 0)
                {
-                  string minus = filterstr.Substring(0, 1);
-                  if (minus == "-")
+                  string prefix = filterstr.Substring(0, 1);
+                  if (prefix == "-")
                   {
                      filterstr = filterstr.Substring(1);
                      if (filename.ToLower().IndexOf(filterstr) < 0)
@@ -765,13 +765,13 @@ namespace LORDELIX.Common
                   }
                   else
                   {
-                     if (minus == "+")
+                     if (prefix == "+")
                      {  // remove '+'
                         filterstr = filterstr.Substring(1);
                      }
                      if (filterstr == "*" || filename.ToLower().IndexOf(filterstr) >= 0)
                      {
-                        included = false;
+                        excluded = false;
                         break;
                      }
                      /* else not matching */
@@ -779,7 +779,7 @@ namespace LORDELIX.Common
                }
                filterstr = args.Get<string>();
             }
-            if (!included)
+            if (!excluded)
             {
                files[numoffiles] = files[i];
                numoffiles++;

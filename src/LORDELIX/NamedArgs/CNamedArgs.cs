@@ -17,7 +17,7 @@ namespace LORDELIX.NamedArgs
         /// value that already contains this token is read back with the separator in its place.
         /// </summary>
         private   string SeparatorReplacement;
-        private const string _hyphen = "\"";
+        private const string _quote = "\"";
         private CArgs enumInstance;
         public string _Separator { get; set; }
 
@@ -80,7 +80,7 @@ namespace LORDELIX.NamedArgs
             // A double quote right after the assign character starts a quoted value, which may
             // contain the separator. The offset here and pvalue below both assume AssignChar is
             // one character.
-            if (buffer.Substring(p + varlen + 1).StartsWith(_hyphen, StringComparison.Ordinal))
+            if (buffer.Substring(p + varlen + 1).StartsWith(_quote, StringComparison.Ordinal))
             {
                 // komplizierter fall
                 p = p + 1;
@@ -90,7 +90,7 @@ namespace LORDELIX.NamedArgs
                 int search = p + varlen + 1;
                 for (; ; )
                 {
-                    pend = buffer.IndexOf(_hyphen, search);
+                    pend = buffer.IndexOf(_quote, search);
                     if ((pend < 0) || ((pend - p) > 1 && buffer.Substring(pend - 1, 1) != @"\")) break;
 
                     search = pend + 1;
@@ -139,8 +139,8 @@ namespace LORDELIX.NamedArgs
                 buffer = buffer + _Separator + varName + AssignChar + value;
                 return true;
             }
-            long len = long.Parse(buffer.Substring(pvalue, pend - pvalue + 1));
-            buffer = buffer.Substring(0, pvalue) + (len + value) + buffer.Substring(pend + 1);
+            long current = long.Parse(buffer.Substring(pvalue, pend - pvalue + 1));
+            buffer = buffer.Substring(0, pvalue) + (current + value) + buffer.Substring(pend + 1);
             return true;
 
         }
@@ -233,7 +233,7 @@ namespace LORDELIX.NamedArgs
         /// </summary>
         private void WholeEntry(string buffer, int pvalue, ref int p, ref int pend)
         {
-            if (buffer.Substring(pvalue - 1, 1) == _hyphen) { p--; pend++; }
+            if (buffer.Substring(pvalue - 1, 1) == _quote) { p--; pend++; }
         }
         /// <summary>
         /// Splits at the first separator only, so args keeps any later ones; "k=a=b" gives "k" and

@@ -92,7 +92,7 @@ namespace LORDELIX.NamedArgs
         public bool _AssignData(_CArrayFromString source)
         {
             IsValidData = false;
-            data = new string[source.Lenght];
+            data = new string[source.Length];
             source._CopyDataTo(ref data);
             cnt_elements = data.Length;
 
@@ -105,7 +105,7 @@ namespace LORDELIX.NamedArgs
         /// </summary>
         protected virtual bool OnAssignData() { return true; }
 
-        public int Lenght { get { return cnt_elements; } }
+        public int Length { get { return cnt_elements; } }
 
         // get value and convert to any type:
         public T Get<T>(object indexenum)
