@@ -34,10 +34,10 @@ namespace LORDELIX.Common
 			
 			line = line.TrimEnd();
 			if(m_addnumbers && ( ((line.IndexOf("//") < 0 && line.Trim() != "" && line.IndexOf("/*") < 0 && line.IndexOf("*/") < 0) || line.IndexOf("#") >= 0) )){
-				return Add(line + " //" + linenumberadd.ToString("00000") + m_addnumbers_ref) >= 0 ? true : false;
+				return Add(line + " //" + linenumberadd.ToString("00000") + m_addnumbers_ref) >= 0;
 			}
 			else{
-				return Add(line) >= 0 ? true : false;
+				return Add(line) >= 0;
 			}
 		}
 		

@@ -489,7 +489,7 @@ namespace LORDELIX.Common
          }
 
          bool isurl = IsUrl(path_or_url);
-         int skip_instart = IsUrl(path_or_url) ? 7 : 3;
+         int skip_instart = isurl ? 7 : 3;
          string clean_path_or_url = SafeUrl(path_or_url);
 
          if (clean_path_or_url == null)
@@ -790,7 +790,7 @@ namespace LORDELIX.Common
             return null;
          }
 
-         string[] array = (new string[numoffiles]);
+         string[] array = new string[numoffiles];
 
          for (int i = 0; i < numoffiles; i++)
          {
@@ -931,21 +931,15 @@ namespace LORDELIX.Common
       public static string Data_Hex_Asc(string str_in) // conversion function Bynary to Hex to String
       {
          string str_out = "";
-         byte[] bytes = new byte[str_in.Length];
-         int arrIndex = 0;
 
          try
          {
             while (str_in.Length > 0)
             {
                uint ui = Convert.ToUInt32(str_in.Substring(0, 2), 16);
-               bytes[arrIndex++] = (byte)ui;
-               char c = Convert.ToChar(ui);
-               string strC = c.ToString();
-               str_out += strC;
+               str_out += Convert.ToChar(ui);
                str_in = str_in.Substring(2, str_in.Length - 2);
             }
-            System.Text.Encoding.ASCII.GetString(bytes);
             return str_out;
          }
          catch

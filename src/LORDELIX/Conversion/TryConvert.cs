@@ -13,7 +13,6 @@ namespace LORDELIX.Conversion
         public static bool ColorLongMQLCompatible { get; set; } = true;
 
         static DateTime unix_epoch_time = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-        static TimeSpan unix_elapsed = new TimeSpan();
 
         #region "Basic"
         public static bool IsNumericUInt(string value) { return IsContainingOnly(value, "0123456789"); }
@@ -128,7 +127,7 @@ namespace LORDELIX.Conversion
         {
             try
             {
-                return (int)Convert.ToInt32(value);
+                return Convert.ToInt32(value);
             }
             catch
             {
@@ -286,7 +285,7 @@ namespace LORDELIX.Conversion
         {
             try
             {
-                return (long)Convert.ToInt64(value);
+                return Convert.ToInt64(value);
             }
             catch
             {
@@ -347,7 +346,7 @@ namespace LORDELIX.Conversion
         /// </summary>
         public static bool ToBool(int value)
         {
-            return (bool)(value != 0);
+            return value != 0;
         }
         public static bool ToBool(string value)
         {
@@ -402,10 +401,9 @@ namespace LORDELIX.Conversion
         {
             try
             {
-                var time = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
                 // The result has DateTimeKind.Utc. If the seconds fall outside the DateTime range,
                 // AddSeconds throws and the epoch is returned.
-                return time.AddSeconds(unix_time);
+                return unix_epoch_time.AddSeconds(unix_time);
             }
             catch
             {

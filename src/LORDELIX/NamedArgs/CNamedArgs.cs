@@ -415,7 +415,7 @@ namespace LORDELIX.NamedArgs
         public string Pack(string value, string chars_to_remove = "")
         {
             if (value == null) return "";
-            value = value?.Trim();
+            value = value.Trim();
             if (!string.IsNullOrEmpty(chars_to_remove))
             {
                 foreach (var letter in chars_to_remove)

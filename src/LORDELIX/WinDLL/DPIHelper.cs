@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using System.Drawing; // Add this for Graphics
+using System.Drawing;
 
 namespace LORDELIX.WinDLL
 {
