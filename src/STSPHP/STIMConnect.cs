@@ -438,9 +438,6 @@ namespace STSPHP
 
         public bool GetSetupXML_Next(out string name, out string url, out string origin)
         {
-            name = null;
-            url = null;
-            origin = null;
             return STIMSystem._DeployNext(out name, out url, out origin)!= null;
         }
 

@@ -154,23 +154,23 @@ namespace STSPHP {
             }
             else {
                 // Run on all server and take the first valid response ...
-                string curentUrl=m_url;
+                string currentUrl=m_url;
                 string rtndata="";
                 bool validResponse=false;
                 for(int i=0;i<m_server_urls.Length;i++) {
                     if(!Init(i,true)) {
-                        if(m_server_urls[i]==curentUrl) curentUrl=null;
+                        if(m_server_urls[i]==currentUrl) currentUrl=null;
                         continue;
                     }
                     string thisdata=LORDELIX.Internet.HTTP.Get(GetURL(url),true);
                     if(thisdata==null) {
-                        if(m_server_urls[i]==curentUrl) curentUrl=null;
+                        if(m_server_urls[i]==currentUrl) currentUrl=null;
                         continue;
                     }
                     rtndata+=thisdata;
                     validResponse=true;
                 }
-                m_url=curentUrl;
+                m_url=currentUrl;
                 if(!validResponse) {
                     m_sts_status=STSStatus.Invalid;
                     return null;
