@@ -5,11 +5,11 @@ namespace VelraLio
     public class CStringExpression
     {
         string m_buffer = null;
-        CStringService ss = new CStringService();
+        CStringService m_service = new CStringService();
      
         public CStringExpression(string buffer = null, string separator = ";")
         {
-            this.ss.Separator = separator;
+            this.m_service.Separator = separator;
             this.Buffer = buffer;
         }
 
@@ -17,11 +17,11 @@ namespace VelraLio
         {
             get
             {
-                return this.ss.Separator;
+                return this.m_service.Separator;
             }
             set
             {
-                this.ss.Separator = value;
+                this.m_service.Separator = value;
             }
         }
 
@@ -29,11 +29,11 @@ namespace VelraLio
         {
             get
             {
-                return this.ss.CaseSenstive;
+                return this.m_service.CaseSensitive;
             }
             set
             {
-                this.ss.CaseSenstive = value;
+                this.m_service.CaseSensitive = value;
             }
         }
 
@@ -47,7 +47,7 @@ namespace VelraLio
             {
                 // Windows line breaks are reduced to "\n" so that each line ends with the
                 // one-character separator and no '\r' is left in values.
-                if (this.ss.Separator == "\n" && value != null)
+                if (this.m_service.Separator == "\n" && value != null)
                 { 
                     this.m_buffer = value.Replace("\r\n", "\n");
                 }
@@ -64,7 +64,7 @@ namespace VelraLio
         /// </summary>
         public string Get(string expression)
         {
-            return this.ss.GetExpression(ref this.m_buffer, expression);
+            return this.m_service.GetExpression(ref this.m_buffer, expression);
         }
 
         public int GetInt(string expression, int undefvalue = 0)
@@ -85,7 +85,7 @@ namespace VelraLio
         /// </summary>
         public bool Set(string expression, string value = null, bool appendalways = false)
         {
-            return this.ss.SetExpression(ref this.m_buffer, expression, value, appendalways);
+            return this.m_service.SetExpression(ref this.m_buffer, expression, value, appendalways);
         }
     }
 }

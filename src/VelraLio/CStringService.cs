@@ -15,13 +15,13 @@ namespace VelraLio
         public string Separator { get; set; }
         public string SeparatorReplacement { get; set; }
 
-        public bool CaseSenstive { get; set; }
+        public bool CaseSensitive { get; set; }
         public bool ValidateChars { get; set; }
 
         public CStringService()
         {
             this.Separator = ";";
-            this.CaseSenstive = true;
+            this.CaseSensitive = true;
             // Separators inside keys or values are stored as this text so they cannot split an
             // entry. They are turned back into separators on read.
             this.SeparatorReplacement = "&sep&";
@@ -53,17 +53,17 @@ namespace VelraLio
             // separator still match.
             this.ValidateSet(ref expression);
 
-            StringComparison so = StringComparison.Ordinal;
-            if (this.CaseSenstive == false)
+            StringComparison comparison = StringComparison.Ordinal;
+            if (this.CaseSensitive == false)
             {
                 expression = expression.ToLower();
-                so = StringComparison.OrdinalIgnoreCase;
+                comparison = StringComparison.OrdinalIgnoreCase;
             }
 
-            int i = buffer.IndexOf(this.Separator + expression + "=", so);
+            int i = buffer.IndexOf(this.Separator + expression + "=", comparison);
             if (i < 0)
             {
-                if (buffer.IndexOf(expression + "=", so) != 0)
+                if (buffer.IndexOf(expression + "=", comparison) != 0)
                 {
                     return null;
                 }
@@ -179,9 +179,9 @@ namespace VelraLio
 
             //check if expression already added, if added, remove and re-add together with settings
             // The key is compared as GetExpression compares it.
-            StringComparison so = this.CaseSenstive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
-            int p = buffer.IndexOf(this.Separator + expression, so);
-            bool found = p >= 0 || buffer.IndexOf(expression, so) == 0;
+            StringComparison comparison = this.CaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
+            int p = buffer.IndexOf(this.Separator + expression, comparison);
+            bool found = p >= 0 || buffer.IndexOf(expression, comparison) == 0;
             if (!found && removeexp == false)
             {
                 buffer = buffer + expression + args;

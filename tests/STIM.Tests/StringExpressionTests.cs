@@ -26,7 +26,7 @@ namespace STIM.Tests
             Assert.Null(e.Get("name"));
             e.CaseSensitive = false;
             Assert.Equal("A", e.Get("name"));
-            var ignoreCase = new CStringService { CaseSenstive = false };
+            var ignoreCase = new CStringService { CaseSensitive = false };
             string keys = "Key=1;";
             Assert.True(ignoreCase.SetExpression(ref keys, "key", "2"));
             Assert.Equal("key=2;", keys);
