@@ -329,7 +329,7 @@ namespace STIM
                     return;
                 }
 
-                const int progressPage = 7, finishPage = 8;
+                const int progressPage = INSTALL, finishPage = DONE;
                 tabctrl.SelectedIndex = progressPage;
                 m_index = progressPage;
                 install_title.Text = UpdateText("BatchTitle");

@@ -65,7 +65,7 @@ namespace STIM
                 ReportShutdownIssue(shutdownIssue, false);
                 // m_index 5 is set when another app did not close. VerifyMTProcessClosed uses 4
                 // when a terminal is still running.
-                m_index = 5;
+                m_index = TARGET;
                 return false;
             }
 
@@ -554,7 +554,7 @@ namespace STIM
             // false, so it blocks the install just as a running terminal does.
             if (mtrunning == false) //false or null
                 return true;
-            m_index = 4;
+            m_index = CLOSEAPPS;
             return false;
         }
 
@@ -642,7 +642,7 @@ namespace STIM
                                 {
                                     // This switches to the close-process page so the user sees the
                                     // list as it fills.
-                                    this.tabctrl.SelectedIndex = 4;
+                                    this.tabctrl.SelectedIndex = CLOSEAPPS;
                                     this.tabctrl.Update();
 
                                     this.lbApps.Items.Add(title + " (" + p_filename + ")");

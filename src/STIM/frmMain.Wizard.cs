@@ -27,7 +27,7 @@ namespace STIM
     		/// </summary>
     		private void ContinueAfterProductEdition()
     		{
-    			m_index = 5;
+    			m_index = TARGET;
     			if (!m_app_platform_close_install)
             	{
                 	close_restart.Checked = false;
@@ -37,7 +37,7 @@ namespace STIM
                 	lbApps.Items.Clear();
                 	if (IsMTProcessActive(true, false) != false)
                 	{
-                    	m_index = 4;
+                    	m_index = CLOSEAPPS;
                 	}
             	}
     		}
@@ -368,7 +368,7 @@ namespace STIM
            		string goback               = GetXML_Setup("Resource", "Bwd");
            		switch (m_index)
            		{
-           			case 0: //intro
+           			case WELCOME: //intro
            			    if (m_installtype != InstallType.Beta)
            			    {
            			        // Ctrl, or the beta entry in cmbEdition, reloads the beta
@@ -392,10 +392,10 @@ namespace STIM
            			        }
            			    }
            			    // Patch installs skip the passcode page.
-           			    if (m_installtype != InstallType.Patch) m_index = 1;
-           			    else m_index = 2;
+           			    if (m_installtype != InstallType.Patch) m_index = AGREEMENT;
+           			    else m_index = APPLICATION;
            				break;
-           			case 1: //passcode
+           			case AGREEMENT: //passcode
            				if (ConfirmGeneralEula())
            				{
 		           				// An empty passcode in the configuration accepts any entry.
@@ -403,10 +403,10 @@ namespace STIM
 		           				{
 		           					MessageBox.Show("Invalid passcode entered.");
 		           				}
-		           				else m_index = 2;
+		           				else m_index = APPLICATION;
 		           			}
            				break;
-           			case 2: //select product
+           			case APPLICATION: //select product
            				// Vendor nodes carry no ProductTreeNodeData, so only a product node can be
            				// chosen.
            				if (tvProducts.SelectedNode == null || !(tvProducts.SelectedNode.Tag is ProductTreeNodeData))
@@ -422,13 +422,13 @@ namespace STIM
           						m_skipeditionprocesscheck = Control.ModifierKeys == Keys.Shift;
           						if (PrepareProductEditions())
           						{
-          							if (m_producteditions.Editions.Count > 1) m_index = 3;
+          							if (m_producteditions.Editions.Count > 1) m_index = PRODUCTEDITION;
           							else ContinueAfterProductEdition();
           						}
            					}
            				}
            				break;
-           			case 3: //select edition
+           			case PRODUCTEDITION: //select edition
           				if (lbProductEdition.SelectedIndex < 0)
           				{
           					MessageBox.Show(GetXML_Setup("Resource", "Err_NoEdition"), m_msgtitle);
@@ -438,28 +438,28 @@ namespace STIM
           					ContinueAfterProductEdition();
           				}
            				break;
-           			case 4: //close apps
+           			case CLOSEAPPS: //close apps
            				lbApps.Items.Clear();
            				if (IsMTProcessActive(true, true) != false)
            				{
-           					m_index = 4;
-           					tabctrl.SelectedIndex = 4;
+           					m_index = CLOSEAPPS;
+           					tabctrl.SelectedIndex = CLOSEAPPS;
            					tabctrl.Update();
            				}
            				else
            				{
-	          				m_index = 5;
-	          				tabctrl.SelectedIndex = 5;
+	          				m_index = TARGET;
+	          				tabctrl.SelectedIndex = TARGET;
            					tabctrl.Update();
            				}
            				break;
-           			case 5: //ready to install
+           			case TARGET: //ready to install
            				if (m_app_platformname == "MT")
            				{
-           					m_index = 6;
+           					m_index = AGREEMENT2;
            					if(!m_showlicensedialog)
            					{
-           						m_index = 7;
+           						m_index = INSTALL;
            					}
            				}
            				else
@@ -471,26 +471,26 @@ namespace STIM
 		           			{
 		           				if (lbTargets.GetItemChecked(i))
 		           				{
-		           				    m_index = 6;
+		           				    m_index = AGREEMENT2;
 		           				    if(m_showlicensedialog)
 		           				    {
 	           				            break;
 		           				    }
 		           				    else
 		           				    {
-	           				            m_index = 7;
+	           				            m_index = INSTALL;
 	           				            break;
 		           				    }
 		           				    
 		           				}
 		           			}
            				}
-           				if (m_index == 5)
+           				if (m_index == TARGET)
            				{
                				MessageBox.Show(GetXML_Setup("Resource", "Err_NoTargets"), m_msgtitle);
                			}
            				break;
-           			case 6: //license
+           			case AGREEMENT2: //license
             			if (!license_accept.Checked)
             			{
             				MessageBox.Show(GetXML_Setup("Resource", "Err_NoLicense"), m_msgtitle);
@@ -498,28 +498,28 @@ namespace STIM
             			else
             			{
             				RememberLicense(m_productEula);
-            				m_index = 7;
+            				m_index = INSTALL;
             			}
            				break;
-           			case 7: //installation
-              			m_index = 8;
+           			case INSTALL: //installation
+              			m_index = DONE;
            				break;
-           			case 8: //finish
+           			case DONE: //finish
               			Close();
            				break;
            		}
             tabctrl.SelectedIndex = m_index;
             btnForward.Text = finishtext;
             btnBack.Text = goback;
-            btnBack.Visible = m_index > 2;
+            btnBack.Visible = m_index > APPLICATION;
             tabctrl.Update();
             bool hasPasscode = m_passcode != null && m_passcode.Length > 0;
-            lblCode.Visible = hasPasscode && m_index == 1;
-            tbCode.Visible = hasPasscode && m_index == 1;
+            lblCode.Visible = hasPasscode && m_index == AGREEMENT;
+            tbCode.Visible = hasPasscode && m_index == AGREEMENT;
             // Copying starts right after the install page is shown. On failure the wizard stays on
             // page 7 with the error text. After success a verified vendor developer stays on page
             // 7, while everyone else moves to the finish page.
-            if (m_index == 7)
+            if (m_index == INSTALL)
             {
 				if (!await CopyFiles())
             	{
@@ -528,7 +528,7 @@ namespace STIM
             	}
             	else if (m_caller_vendor_dev == null)
             	{
-                    m_index = 8;
+                    m_index = DONE;
                     finishtext = GetXML_Setup("Resource", "Finish");
                     goback = GetXML_Setup("Resource", "Next");
                     tabctrl.SelectedIndex = m_index;
@@ -544,32 +544,32 @@ namespace STIM
         		return;
         	if (m_familyupdates)
         	{
-        		if (tabctrl.SelectedIndex == 9 || tabctrl.SelectedIndex == 6)
+        		if (tabctrl.SelectedIndex == UPDATES || tabctrl.SelectedIndex == AGREEMENT2)
         		{ //from alerts back to 1, from license screen back to alerts
         			// During family updates, Back from alerts (9) goes to page 1 and Back from the
         			// licence page (6) returns to alerts.
-        			m_index =  tabctrl.SelectedIndex == 9 ? 1 : 9;
+        			m_index =  tabctrl.SelectedIndex == UPDATES ? AGREEMENT : UPDATES;
         			tabctrl.SelectedIndex = m_index;
-        			btnForward.Text = (m_index == 9 && m_updatejobs.Count > 0) ? UpdateText("InstallButton") : GetXML_Setup("Resource", "Fwd");
+        			btnForward.Text = (m_index == UPDATES && m_updatejobs.Count > 0) ? UpdateText("InstallButton") : GetXML_Setup("Resource", "Fwd");
         			return;
         		}
             }
-            if (m_index == 8) //from success we back to start
+            if (m_index == DONE) //from success we back to start
             {
-              	m_index = 2;
+              	m_index = APPLICATION;
             }
-            else if (m_index == 5 || m_index == 4 || m_index == 6) //back to product or edition select
+            else if (m_index == TARGET || m_index == CLOSEAPPS || m_index == AGREEMENT2) //back to product or edition select
             {
                	m_index = m_producteditions != null && m_producteditions.Editions.Count > 1 ? 3 : 2;
             }
-            else if (m_index > 0)
+            else if (m_index > WELCOME)
             {
               	m_index--;
             }
             tabctrl.SelectedIndex = m_index;
             btnForward.Text = GetXML_Setup("Resource", "Fwd");
             btnBack.Text = GetXML_Setup("Resource", "Bwd");
-            btnBack.Visible = (m_index > 0 && m_index != 2);
+            btnBack.Visible = (m_index > WELCOME && m_index != APPLICATION);
         }
  
         private void ReadSetupInfo(InstallType type = InstallType.Normal)
@@ -1026,7 +1026,7 @@ namespace STIM
     			{
     				// The catalogue is refreshed only if the wizard is still on the installation
     				// page.
-    				if (m_index == 7)
+    				if (m_index == INSTALL)
     					RefreshAirCatalog();
     				m_updatebusy = false;
     				btnForward.Enabled = btnBack.Enabled = cmbLang.Enabled = true;
