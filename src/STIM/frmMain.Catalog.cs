@@ -57,7 +57,7 @@ namespace STIM
 
 			internal bool Failed;
 
-			internal List<STIM.frmMain.FamilyUpdateFile> Files;
+			internal List<FamilyUpdateFile> Files;
 		}
 
 		private class ProductTreeNodeData
@@ -116,7 +116,7 @@ namespace STIM
 			{
 				// The attributes call only tests for the file, so a missing file can be told apart
 				// from an unreadable one.
-				FileAttributes fileAttributes = File.GetAttributes(configPath);
+				File.GetAttributes(configPath);
 			}
 			catch (FileNotFoundException)
 			{
@@ -185,7 +185,6 @@ namespace STIM
 						return;
 					}
 					statIndex++;
-					continue;
 				}
 				foreach (string infPath in Directory.EnumerateFiles(recordPath, "*.inf", SearchOption.TopDirectoryOnly))
 				{
@@ -196,7 +195,7 @@ namespace STIM
 						{
 							'.'
 						});
-						if (parts.Length == 4 && (parts[0] == "x26" || parts[0] == "299") && (File.GetAttributes(infPath) & FileAttributes.ReparsePoint) == (FileAttributes)0)
+						if (parts.Length == 4 && (parts[0] == "x26" || parts[0] == "299") && (File.GetAttributes(infPath) & FileAttributes.ReparsePoint) == 0)
 						{
 							StringArgs args = StringArgs.FromFile(infPath, null);
 							if (args != null)
@@ -438,9 +437,9 @@ namespace STIM
 			// Paths from discovery and from the catalogue are merged. Each one is cleaned once per
 			// platform, comparing normalised paths without regard to case.
 			HashSet<string> cleanedDataPaths = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-			foreach (string dataPath2 in Enumerable.Concat<string>(discoveredPaths, Enumerable.Select<Instance, string>(catalog.Instances, (Instance instance) => instance.DataPath)))
+			foreach (string rawDataPath in discoveredPaths.Concat(catalog.Instances.Select(instance => instance.DataPath)))
 			{
-				string dataPath = NormalizePath(dataPath2);
+				string dataPath = NormalizePath(rawDataPath);
 				if (dataPath != null && cleanedDataPaths.Add(dataPath))
 				{
 					int[] platforms = new int[]
@@ -535,10 +534,9 @@ namespace STIM
 			}
 			// The token check runs before the serializer sees the text.
 			ValidateJsonTokens(jsonText);
-			string json = jsonText;
-			using (XmlDictionaryReader reader2 = JsonReaderWriterFactory.CreateJsonReader(Encoding.UTF8.GetBytes(json), XmlDictionaryReaderQuotas.Max))
+			using (XmlDictionaryReader jsonReader = JsonReaderWriterFactory.CreateJsonReader(Encoding.UTF8.GetBytes(jsonText), XmlDictionaryReaderQuotas.Max))
 			{
-				Catalog catalog = (Catalog)new DataContractJsonSerializer(typeof(Catalog)).ReadObject(reader2);
+				Catalog catalog = (Catalog)new DataContractJsonSerializer(typeof(Catalog)).ReadObject(jsonReader);
 				// Structurally valid JSON is still rejected unless every instance and product
 				// meets the same rules that Write and Valid enforce.
 				if (catalog == null || catalog.SchemaVersion != 1 || catalog.Instances == null || catalog.CommonProducts == null || Enumerable.Any<Instance>(catalog.Instances, (Instance instance) => instance == null || (instance.Platform != "MT4" && instance.Platform != "MT5") || NormalizePath(instance.DataPath) == null || instance.Products == null || Enumerable.Any<InstalledProduct>(instance.Products, (InstalledProduct product) => !Valid(product))) || Enumerable.Any<CommonProduct>(catalog.CommonProducts, (CommonProduct product) => product == null || string.IsNullOrWhiteSpace(product.Family) || string.IsNullOrWhiteSpace(product.VendorId) || string.IsNullOrWhiteSpace(product.ProductId) || product.InstalledBuild < 0 || product.StagedBuild < 0))
@@ -793,10 +791,10 @@ namespace STIM
 				// The start time is read before and after the token check. A process id reused by
 				// a new process in between then does not match.
 				DateTime start = process.StartTime;
-				using (Microsoft.Win32.SafeHandles.SafeProcessHandle processHandle = OpenProcess(4096u, false, process.Id))
+				using (Microsoft.Win32.SafeHandles.SafeProcessHandle processHandle = OpenProcess(ProcessQueryLimitedInformation, false, process.Id))
 				{
 					SafeAccessTokenHandle tokenHandle;
-					if (processHandle.IsInvalid || !OpenProcessToken(processHandle, 8u, out tokenHandle))
+					if (processHandle.IsInvalid || !OpenProcessToken(processHandle, TokenQuery, out tokenHandle))
 					{
 						// A handle or token failure counts as a definite false only if the process
 						// has exited. Otherwise ownership is unknown.
