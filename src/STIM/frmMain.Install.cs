@@ -586,29 +586,29 @@ namespace STIM
                 string wmiQuery = "SELECT ProcessId, SessionId, ExecutablePath, Caption, Description, Name FROM Win32_Process WHERE Name='" +
                     exefilename + "' AND SessionId=" + ProcessScope.SessionId.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 // The results are forward-only and can be enumerated just once.
-                var mq = new EnumerationOptions { ReturnImmediately = true, Rewindable = false, Timeout = TimeSpan.FromSeconds(5) };
+                var options = new EnumerationOptions { ReturnImmediately = true, Rewindable = false, Timeout = TimeSpan.FromSeconds(5) };
 
                 using (var moSearch = new System.Management.ManagementObjectSearcher(wmiQuery))
                 {
-                    moSearch.Options = mq;
+                    moSearch.Options = options;
 
-                    foreach (System.Management.ManagementObject timgr in moSearch.Get())
+                    foreach (System.Management.ManagementObject terminalProcess in moSearch.Get())
                     {
-                        using (timgr)
+                        using (terminalProcess)
                         {
-                            if (!ProcessScope.Matches(timgr, true))
+                            if (!ProcessScope.Matches(terminalProcess, true))
                             continue;
 
-                        var spid = timgr["ProcessID"].ToString();
+                        var spid = terminalProcess["ProcessID"].ToString();
 
-                        var raw = timgr["ExecutablePath"];
+                        var raw = terminalProcess["ExecutablePath"];
                         var p_filename = raw == null ? null : raw.ToString().ToLower();
                         // A missing or unexpected path makes the inspection fail, and
                         // IsMTProcessActive then returns null. A terminal whose path cannot be
                         // read is therefore not silently ignored.
                         if (string.IsNullOrWhiteSpace(p_filename) || !string.Equals(Path.GetFileName(p_filename), exefilename, StringComparison.OrdinalIgnoreCase))
                             throw new InvalidOperationException("Terminal path could not be verified.");
-                        var descr = GetWmiString(timgr, "Caption");
+                        var descr = GetWmiString(terminalProcess, "Caption");
                         string displaytitle = null;
                         try { displaytitle = GetMainWindowTitle(Convert.ToInt32(spid)); } catch { }
                         var title = displaytitle ?? descr ?? exefilename;
@@ -731,17 +731,17 @@ namespace STIM
                 // that one.
                 if (clsProcess.MainWindowTitle.IndexOf(this.m_caller_account) >= 0)
                 {
-                    var filename1 = this.GetProcessFilename(clsProcess).ToLower();
-                    if (!string.IsNullOrEmpty(filename1) &&
-                        SamePath(Path.GetDirectoryName(filename1), callerApplicationDirectory) &&
-                        string.Equals(Path.GetFileName(filename1), exefilename, StringComparison.OrdinalIgnoreCase))
+                    var filename = this.GetProcessFilename(clsProcess).ToLower();
+                    if (!string.IsNullOrEmpty(filename) &&
+                        SamePath(Path.GetDirectoryName(filename), callerApplicationDirectory) &&
+                        string.Equals(Path.GetFileName(filename), exefilename, StringComparison.OrdinalIgnoreCase))
                     {
                         try
                         {
                             // CloseMainWindow only sends a close request. True means the request
                             // was sent, not that the process has exited.
                             if (clsProcess.CloseMainWindow())
-                                this.m_closedapps = filename1 + ";";
+                                this.m_closedapps = filename + ";";
                         }
                         catch { }
                         return;
@@ -750,16 +750,16 @@ namespace STIM
             }
             else
             {
-                var filename2 = this.GetProcessFilename(clsProcess).ToLower();
-                if (filename2 != null && filename2 != "" &&
-                    string.Equals(Path.GetFileName(filename2), exefilename, StringComparison.OrdinalIgnoreCase))
+                var filename = this.GetProcessFilename(clsProcess).ToLower();
+                if (filename != null && filename != "" &&
+                    string.Equals(Path.GetFileName(filename), exefilename, StringComparison.OrdinalIgnoreCase))
                 {
                     try
                     {
                         // In standalone mode every matching terminal is asked to close, and the
                         // paths build up as a ";" list.
                         if (clsProcess.CloseMainWindow())
-                            this.m_closedapps = this.m_closedapps + filename2 + ";";
+                            this.m_closedapps = this.m_closedapps + filename + ";";
                     }
                     catch { }
                 }

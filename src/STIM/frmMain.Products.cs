@@ -33,13 +33,10 @@ namespace STIM
             }
 
             ProductTreeNodeData tag = (ProductTreeNodeData)tvProducts.SelectedNode.Tag;
-            int vind = tag.VendorIndex;
+            int vendorIndex = tag.VendorIndex;
             LORDELIX.CXMLElement product = tag.Product;
 
-            string app_name = product.Attribute("name").Value();
-            string app_platformname = product.Attribute("platform").Value();
-
-            m_app_name = app_name;
+            m_app_name = product.Attribute("name").Value();
             m_app_id = product.Attribute("id").Value();
             m_app_version = product.Attribute("version").Value();
             m_app_build = product.Attribute("build_cur").Value();
@@ -49,10 +46,10 @@ namespace STIM
             if (product.Attribute("platform_close_install").Value() == "0") m_app_platform_close_install = false;
             else m_app_platform_close_install = true;
 
-            m_app_vendorindex = vind;
-            m_app_url = STIMSystem.Vendor[vind].Url;
-            m_app_vendorname = STIMSystem.Vendor[vind].Name;
-            m_app_vendorurl_displayed = STIMSystem.Vendor[vind].Homepage;
+            m_app_vendorindex = vendorIndex;
+            m_app_url = STIMSystem.Vendor[vendorIndex].Url;
+            m_app_vendorname = STIMSystem.Vendor[vendorIndex].Name;
+            m_app_vendorurl_displayed = STIMSystem.Vendor[vendorIndex].Homepage;
 
             m_app_localname = product.Attribute("localname").Value();
             // The local name falls back to the product id. It also names the folder used to build
@@ -67,7 +64,7 @@ namespace STIM
             // The product link falls back to the vendor homepage, so the link is hidden only when
             // both are empty.
             if (Commons.IsEmpty(m_app_urlproduct)) {
-                m_app_urlproduct = STIMSystem.Vendor[vind].Homepage;
+                m_app_urlproduct = STIMSystem.Vendor[vendorIndex].Homepage;
             }
             
             m_app_urlpurchase = product.Attribute("url_purchase").Value();
@@ -77,9 +74,9 @@ namespace STIM
             lblPVendorUrl.Visible = (Commons.IsEmpty(m_app_urlproduct) == false);
 
             bool ok = ReadProductInfo(false);
-            InstallType ityp = (InstallType)product.Attribute("type").Int();
+            InstallType installType = (InstallType)product.Attribute("type").Int();
             // Common and Dev install types get a " *" suffix on the name.
-            if (ityp == InstallType.Common || ityp == InstallType.Dev)
+            if (installType == InstallType.Common || installType == InstallType.Dev)
             {
                 lblPName.Text = m_app_name + " *";
             }
@@ -268,7 +265,7 @@ namespace STIM
             // A failure to start the browser is ignored.
             try
             {
-                Process openbrowser = Process.Start(uri.AbsoluteUri);
+                Process.Start(uri.AbsoluteUri);
             }
             catch
             {

@@ -81,11 +81,7 @@ namespace STIM
             string caller_vendor_pass = Program.CommandLine.Get("vendor_pass");
             string caller_local_dev = Program.CommandLine.Get("local_dev");
             if (!string.IsNullOrEmpty(caller_local_dev)) STSPHP.STIMSystem.ReadLocalDev(caller_local_dev);
-            if (STSPHP.STSPHP.VerifyUser(m_caller_vendor_dev, caller_vendor_pass)) 
-            {
-            	m_caller_vendor_dev	= m_caller_vendor_dev;
-            }
-            else m_caller_vendor_dev = null;
+            if (!STSPHP.STSPHP.VerifyUser(m_caller_vendor_dev, caller_vendor_pass)) m_caller_vendor_dev = null;
             m_caller_host = caller_host;
             m_caller_apppath = Program.CommandLine.Get("host_path")?.ToLower();
             string caller_datapath = Program.CommandLine.Get("data_path");
@@ -363,7 +359,7 @@ namespace STIM
     			if (m_updatebusy) return;
     			// When pending family updates handle the click, normal page navigation is skipped.
     			if (await ForwardFamilyUpdates()) return;
-            	m_index = tabctrl.SelectedIndex;;
+            	m_index = tabctrl.SelectedIndex;
       	    	string finishtext           = GetXML_Setup("Resource", "Fwd");
            		string goback               = GetXML_Setup("Resource", "Bwd");
            		switch (m_index)
